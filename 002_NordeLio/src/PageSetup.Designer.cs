@@ -1,0 +1,8 @@
+using System.Windows.Forms;
+
+namespace NordeLio
+{
+    public partial class PageSetup
+    {
+    }
+}

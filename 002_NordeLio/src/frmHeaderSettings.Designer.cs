@@ -1,0 +1,6 @@
+namespace NordeLio
+{
+    public partial class frmHeaderSettings
+    {
+    }
+}

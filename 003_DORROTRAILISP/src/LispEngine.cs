@@ -96,7 +96,7 @@ namespace DORROTRA.ILISP {
         /// Consumes one element of the argument list and advances args; an improper tail (not a
         /// Cons) ends the list. Returns false only when args is already empty.
         /// </summary>
-        public bool TryGetArg(ref Cons args, ref object arg, bool eval) {
+        public bool TryGetArg(ref Cons args, ref object arg, bool eval = true) {
             if (args == null) return false;
             if (eval)
                 arg = Eval(args.Car);
@@ -106,12 +106,12 @@ namespace DORROTRA.ILISP {
             return true;
         }
         
-        public void GetArg (ref Cons args, ref object arg, bool eval) {
+        public void GetArg (ref Cons args, ref object arg, bool eval = true) {
             if (TryGetArg(ref args, ref arg, eval)) return;
             Errors.TooFewArguments(this);
         }
 
-        public bool TryGetSymbolArg (ref Cons args, ref Symbol sym, bool eval) {
+        public bool TryGetSymbolArg (ref Cons args, ref Symbol sym, bool eval = true) {
             Symbol s = null;
             object arg=null;
             bool res=false;
@@ -127,7 +127,7 @@ namespace DORROTRA.ILISP {
             return res;
         }
 
-        public void GetSymbolArg (ref Cons args, ref Symbol sym, bool eval) {
+        public void GetSymbolArg (ref Cons args, ref Symbol sym, bool eval = true) {
             object arg=null;
 
             GetArg(ref args, ref arg, eval);

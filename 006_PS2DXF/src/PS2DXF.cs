@@ -6,6 +6,7 @@ using PSN;
 
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using PathPointType = System.Drawing.Drawing2D.PathPointType;
 
 using System.IO;
 

@@ -39,13 +39,14 @@ namespace PSN
         }
 
         /// <summary>
-        /// The clone shares the byte array and position, but len and open are not copied. The clone
-        /// starts closed with len 0, so it reports EOF.
+        /// The clone shares the byte array and starts at the same position, length and open state.
         /// </summary>
         public override object Clone()
         {
             TFile tfn = new TFile();
             tfn.pos = pos;
+            tfn.len = len;
+            tfn.open = open;
             tfn.source = source;
             return tfn;
         }

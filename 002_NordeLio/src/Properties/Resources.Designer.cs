@@ -47,6 +47,13 @@ namespace NordeLio.Properties {
             }
         }
         
+        internal static System.Drawing.Bitmap button_blank_blue {
+            get {
+                object obj = ResourceManager.GetObject("button_blank_blue", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
         internal static System.Drawing.Bitmap mnuEdit_Copy_Image {
             get {
                 object obj = ResourceManager.GetObject("mnuEdit_Copy.Image", resourceCulture);

@@ -1,0 +1,13 @@
+// Stand-in for TX Text Control's TableCellFormat (own code, written from what NordeLio's files call).
+
+namespace TXTextControl
+{
+	/// <summary>
+	/// The format of a table cell; distances in twips.
+	/// </summary>
+	public class TableCellFormat
+	{
+		public int TopTextDistance { get; set; }
+		public int BottomTextDistance { get; set; }
+	}
+}

@@ -1312,7 +1312,7 @@ namespace DALVEREX.Telnora
             InternalFlatten(startparam, endparam, tol, res, res.Last, eval);
 
             //fill in linklist
-            foreach (var v in res) ret.Add(v);
+            foreach (Point2d v in res) ret.Add(v);
             return ret;
         }
 
@@ -1518,6 +1518,123 @@ namespace DALVEREX.Telnora
         {
             // Same test as IsZero: |number| ≤ Epsilon, bound included.
             return (Equals(0.0, number));
+        }
+
+        /// <summary>
+        /// Loose tolerance for merging nodes and treating small bulges as zero; it equals
+        /// 10^-LowEpsilonDigits, because Poly2d.Clean rounds to that many digits before merging
+        /// within it.
+        /// </summary>
+        public const double LowEpsilon = 1e-4;
+
+        /// <summary>
+        /// Number of decimals that LowEpsilon stands for.
+        /// </summary>
+        public const int LowEpsilonDigits = 4;
+
+        /// <summary>
+        /// Strict tolerance, used to guard divisions.
+        /// </summary>
+        public const double AccEpsilon = 1e-12;
+
+        /// <summary>
+        /// Default distance tolerance of geometric comparisons.
+        /// </summary>
+        public const double DefaultTolerance = 1e-3;
+
+        /// <summary>
+        /// PI.
+        /// </summary>
+        public const double Pi = PI;
+
+        /// <summary>
+        /// Linear interpolation: a at t = 0, b at t = 1.
+        /// </summary>
+        public static double Interpolate(double a, double b, double t)
+        {
+            return a + (b - a) * t;
+        }
+
+        /// <summary>
+        /// Maps v linearly from the range a0..a1 to the range b0..b1.
+        /// </summary>
+        public static double Map(double v, double a0, double a1, double b0, double b1)
+        {
+            return b0 + (v - a0) / (a1 - a0) * (b1 - b0);
+        }
+
+        /// <summary>
+        /// True if the value is neither NaN nor infinite.
+        /// </summary>
+        public static bool IsFinite(float v)
+        {
+            return !float.IsNaN(v) && !float.IsInfinity(v);
+        }
+
+        /// <summary>
+        /// True if |v| is within tol.
+        /// </summary>
+        public static bool IsZero(double v, double tol)
+        {
+            return Math.Abs(v) <= tol;
+        }
+
+        /// <summary>
+        /// Shuffles a list with the given random generator.
+        /// </summary>
+        public static void RandomShuffle<T>(List<T> lst, Random rnd)
+        {
+            for (int i = 0; i < lst.Count - 1; i++)
+                Swap(lst, i, rnd.Next(i, lst.Count));
+        }
+
+        /// <summary>
+        /// Clips the segment (x0,y0)-(x1,y1) in place to a rectangle (Liang-Barsky). Returns false
+        /// when no part of the segment lies inside.
+        /// </summary>
+        public static bool ClipLine(ref double x0, ref double y0, ref double x1, ref double y1, double left, double bottom, double right, double top)
+        {
+            double dx = x1 - x0, dy = y1 - y0;
+            double t0 = 0.0, t1 = 1.0;
+            double[] p = { -dx, dx, -dy, dy };
+            double[] q = { x0 - left, right - x0, y0 - bottom, top - y0 };
+            for (int i = 0; i < 4; i++)
+            {
+                if (p[i] == 0.0)
+                {
+                    if (q[i] < 0.0) return false;
+                    continue;
+                }
+                double t = q[i] / p[i];
+                if (p[i] < 0.0) { if (t > t1) return false; if (t > t0) t0 = t; }
+                else { if (t < t0) return false; if (t < t1) t1 = t; }
+            }
+            double sx = x0, sy = y0;
+            x0 = sx + t0 * dx;
+            y0 = sy + t0 * dy;
+            x1 = sx + t1 * dx;
+            y1 = sy + t1 * dy;
+            return true;
+        }
+
+        /// <summary>
+        /// Barycentric weights of p in the triangle a, b, c: p = u·a + v·b + w·c, u + v + w = 1.
+        /// </summary>
+        public static void GetBarycentricWeights(Point2d p, Point2d a, Point2d b, Point2d c, out double u, out double v, out double w)
+        {
+            double d = (b.y - c.y) * (a.x - c.x) + (c.x - b.x) * (a.y - c.y);
+            u = ((b.y - c.y) * (p.x - c.x) + (c.x - b.x) * (p.y - c.y)) / d;
+            v = ((c.y - a.y) * (p.x - c.x) + (a.x - c.x) * (p.y - c.y)) / d;
+            w = 1.0 - u - v;
+        }
+
+        /// <summary>
+        /// The minimum-area rectangle around the points, by rotating calipers over the hull
+        /// edges (see AlignedBox).
+        /// </summary>
+        public static Poly2d RotatingCalipers(List<Point2d> pnts)
+        {
+            return AlignedBox(pnts);
         }
     }
 }

@@ -59,7 +59,7 @@ namespace DALVEREX.Telnora
             return Calc.Min(a.Start.Distance(l.ClosestPoint(a.Start)), a.End.Distance(l.ClosestPoint(a.End)), l.Start.Distance(a.ClosestPoint(l.Start)), l.End.Distance(a.ClosestPoint(l.End)));
         }
 
-        public static double ArcArc(Arc2d a1, Arc2d a2)
+        public static double ArcArc(Arc2d a1, Arc2d a2, bool checkZeroIntersect = true)
         {
             bool a1l = a1.Linear;
             bool a2l = a2.Linear;
@@ -69,7 +69,7 @@ namespace DALVEREX.Telnora
             else
             {
                 Point2d p, o;
-                if (Intersect2d.ArcArc(a1, a2, out p, out o) > 0) return 0;
+                if (checkZeroIntersect && Intersect2d.ArcArc(a1, a2, out p, out o) > 0) return 0;
                 // General algroithm: Project vector between center points, if all projected points
                 // lies on the two arcs, use distance between centers - the two radiuses
                 double dir = a1.Center.Angle(a2.Center);

@@ -532,6 +532,23 @@ namespace DALVEREX.Telnora {
         }
 
         /// <summary>
+        /// Intersection of the carrier circles (or lines, for straight arcs) of two arcs, with
+        /// no regard to the arcs' spans.
+        /// </summary>
+        /// <param name="a1">the first arc.</param>
+        /// <param name="a2">the second arc.</param>
+        public static List<Point2d> ArcArcInfiniteInfinite(Arc2d a1, Arc2d a2) {
+            if (a1.Linear) {
+                if (a2.Linear)
+                    return LineLine(Line2d.CreateFromArc(a1), Line2d.CreateFromArc(a2));
+                return CircleLine(a2, Line2d.CreateFromArc(a1));
+            }
+            if (a2.Linear)
+                return CircleLine(a1, Line2d.CreateFromArc(a2));
+            return CircleCircle(a1, a2);
+        }
+
+        /// <summary>
         /// Arc-circle intersection.
         /// </summary>
         /// <param name="a">the arc to intersect with.</param>

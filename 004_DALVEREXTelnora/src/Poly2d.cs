@@ -1572,7 +1572,7 @@ namespace DALVEREX.Telnora
                 res.Add (new PlaneSweepIntersection (ip1, ida, idb));
             if (ip2 != null)
                 res.Add (new PlaneSweepIntersection (ip2, ida, idb));
-            return i == 0 ? PlaneSweepResult.Continue : PlaneSweepResult.Stop;
+            return i == 0 ? PlaneSweepResult.NoIntersectionsFound : PlaneSweepResult.IntersectionsFound;
         }
 
         /// <summary>
@@ -2256,6 +2256,52 @@ namespace DALVEREX.Telnora
                 Pop ();
                 Closed = true;
             }
+        }
+
+        /// <summary>
+        /// Closes when End is within tol of Start and drops the duplicate end node.
+        /// </summary>
+        public void TryClose (double tol)
+        {
+            if (Closed || NodeCount < 2)
+                return;
+            if (Start.Distance (End) < tol) {
+                Pop ();
+                Closed = true;
+            }
+        }
+
+        /// <summary>
+        /// Appends another outline. With join set, the gap between End and the start of poly is
+        /// closed by moving End onto that start, so the two nodes merge; otherwise as Add(poly).
+        /// </summary>
+        public void Add (Poly2d poly, bool join)
+        {
+            if (join && NodeCount > 0 && poly.NodeCount > 0) {
+                End.x = poly.Start.x;
+                End.y = poly.Start.y;
+            }
+            Add (poly);
+        }
+
+        /// <summary>
+        /// The same outline with every arc split at its top and bottom points, so that each
+        /// edge is monotone in y. Edges shorter than 1e-6 are dropped.
+        /// </summary>
+        public Poly2d MakeYMonotone ()
+        {
+            Poly2d ret = new Poly2d ();
+            foreach (Arc2d arc in this) {
+                if (arc.Length < 1e-6)
+                    continue;
+                foreach (Arc2d a in SweepArea2d.MakeYMonotone (arc))
+                    ret.Add (a);
+            }
+            if (Closed && ret.NodeCount > 1) {
+                ret.Pop ();
+                ret.Closed = true;
+            }
+            return ret;
         }
 
         public Point2d Midpoint ()

@@ -8,6 +8,11 @@ namespace DALVEREX.Telnora {
     /// </summary>
     On,
     Left,
-    Right
+    Right,
+    /// <summary>
+    /// Coincident (a point on a plane) and Inside (a point on a line) are other names of On.
+    /// </summary>
+    Coincident = On,
+    Inside = On
   }
 }

@@ -151,6 +151,32 @@ namespace TXTextControl
 		}
 
 		/// <summary>
+		/// Escapes the braces of the text that the writer left bare (it writes "}}" as "\}}").
+		/// The writer puts no groups in the text after its generator group, so any bare brace
+		/// there, but the closing one, is text.
+		/// </summary>
+		internal static string EscapeBraces(string rtf)
+		{
+			const string generator = @"{\*\generator Mono RichTextBox;}";
+			int from = rtf.IndexOf(generator, StringComparison.Ordinal);
+			int close = rtf.LastIndexOf('}');
+			if (from < 0) return rtf;
+			StringBuilder sb = new StringBuilder(rtf.Substring(0, from + generator.Length));
+			for (int i = from + generator.Length; i < rtf.Length; i++)
+			{
+				char c = rtf[i];
+				if (c == '\\' && i + 1 < rtf.Length && (rtf[i + 1] == '\\' || rtf[i + 1] == '{' || rtf[i + 1] == '}'))
+				{
+					sb.Append(c).Append(rtf[++i]);
+					continue;
+				}
+				if ((c == '{' || c == '}') && i != close) sb.Append('\\');
+				sb.Append(c);
+			}
+			return sb.ToString();
+		}
+
+		/// <summary>
 		/// Drops the \par that ends the last paragraph, so that reading the RTF back does not add
 		/// an empty paragraph.
 		/// </summary>

@@ -382,7 +382,7 @@ namespace TXTextControl
 		/// </summary>
 		internal string GetRtf(Size size, PageMargins pageMargins)
 		{
-			string rtf = body.Rtf;
+			string rtf = RtfText.EscapeBraces(body.Rtf);
 			rtf = RtfText.WriteAlignments(rtf, Alignments());
 			rtf = RtfText.DropLastPar(rtf);
 			rtf = RtfText.WriteFontNames(rtf, fontFallbacks);
@@ -521,14 +521,14 @@ namespace TXTextControl
 		}
 
 		/// <summary>
-		/// Page view: the text as wide as the page's text area at the zoom factor, centred on a
-		/// grey desk.
+		/// Page view: the text as wide as the page's text area, centred on a grey desk. (Under
+		/// Mono RichTextBox draws text at 100 % whatever its ZoomFactor, so the width is too.)
 		/// </summary>
 		protected override void OnLayout(LayoutEventArgs levent)
 		{
 			base.OnLayout(levent);
 			if (body == null) return;
-			int width = (pageSize.Width - margins.Left - margins.Right) * 96 / 100 * zoom / 100;
+			int width = (pageSize.Width - margins.Left - margins.Right) * 96 / 100;
 			width = Math.Max(50, Math.Min(width, ClientSize.Width - 20));
 			body.SetBounds(Math.Max(10, (ClientSize.Width - width) / 2), 10, width, Math.Max(20, ClientSize.Height - 20));
 		}

@@ -176,14 +176,13 @@ namespace PSN
                 // with copies of the lower array's elements.
                 TArray newlyasign = src.SubArray(0, to.Length);
                 // deep copy!
-                int ix = 0;
                 // Composite elements get CompositeClone, everything else gets Clone.
-                foreach (object o in to.RawArray) {
+                for (int ix = 0; ix < to.Length; ix++) {
+                    TAny o = to.Get(ix);
                     if (o is TComposite)    
                         newlyasign.Put(ix, (TAny)((TComposite)o).CompositeClone());
                     else
                         newlyasign.Put(ix, (TAny)((TAny)o).Clone());
-                    ix++;
                 }
                 ps.PopOp(2);
                 ps.PushOp(newlyasign);
@@ -229,10 +228,8 @@ namespace PSN
                 // characters, and that substring is the result.
                 TString r = d.SubString(0, v.Length);
 
-                int ix =0;
-                foreach(char j in v.RawString) {
-                    r.Put(ix, j);
-                    ix++;
+                for (int ix = 0; ix < v.Length; ix++) {
+                    r.Put(ix, v.Get(ix));
                 }
                 ps.PopOp(2);
                 ps.PushOp(r);

@@ -87,7 +87,7 @@ namespace PSN
         public TAny Get(int idx)
         {
             if (idx >= length
-                || index < 0)
+                || idx < 0)
             {
                 throw new Stop(PostScriptError.rangecheck,
                     "ArrayType.Get => index out of bounds");
@@ -112,7 +112,7 @@ namespace PSN
         {
             if (!IsWriteable())
             {
-                throw new Exception("invalidaccess");
+                throw new Stop(PostScriptError.invalidaccess, "ArrayType.Put => array is read only");
             }
             if (idx < 0 || idx >= length)
             {

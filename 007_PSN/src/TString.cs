@@ -60,7 +60,7 @@ namespace PSN
         {
             if (!IsWriteable())
             {
-                throw new Exception("invalidaccess");
+                throw new Stop(PostScriptError.invalidaccess, "StringType.Put => string is read only");
             }
             if (idx < 0 || idx >= length)
             {
@@ -166,13 +166,10 @@ namespace PSN
             }
         }
         
-        /// <summary>
-        /// The lower check tests index rather than idx.
-        /// </summary>
         public char Get(int idx)
         {
             if (idx >= length
-                || index < 0)
+                || idx < 0)
             {
                 throw new Stop(PostScriptError.rangecheck, "StringType.Get => index out of bounds");
             }

@@ -98,7 +98,7 @@ namespace NordeLio
 		string ltffile = "";
 		string language = "English";
 		Dictionary<string, string> ltf = new Dictionary<string, string>();
-		TextField totpages;
+		TextField totpages = new TextField();
 		private TabControl tabControl1;
 		private TabPage tabPage1;
 		private ListBox listBox1;

@@ -1,0 +1,161 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using TXTextControl;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace NordeLio.Tests
+{
+	public class Form1Tests
+	{
+		[Fact]
+		public void ReportRunFillsTheTemplate()
+		{
+			using (FormDriver d = new FormDriver())
+			{
+				string result = d.RunReport();
+				string rtf = File.ReadAllText(result);
+				Assert.Contains("Survey Report OTHER", rtf);
+				Assert.Contains("Customer: ACME Ltd.", rtf);
+				Assert.Contains("Total: 1234.50 Date: " + DateTime.Now.ToString("yyyy-MM-dd"), rtf);
+				Assert.Contains(" kept text", rtf);
+				Assert.DoesNotContain("removed text", rtf);
+				Assert.DoesNotContain("<<", rtf);
+				Assert.Contains(@"\paperw11909\paperh16834", rtf);
+				Assert.Equal("DORROTRA Report - " + result, d.Form.Text);
+				Assert.Contains("<<Customer.Name>>", File.ReadAllText(Path.Combine(d.Dir, "template.tig")));
+			}
+		}
+
+		[Fact]
+		public void DataFileFillsTheFieldListAndDoubleClickInsertsAField()
+		{
+			using (FormDriver d = new FormDriver())
+			{
+				d.Menu("newToolStripMenuItem_Click");
+				d.Text.Selection.Text = "Sum: .";
+				d.Call("LoadTags", d.File("data.rig", FormDriver.Data));
+				ListBox fields = d.Get<ListBox>("listBox1");
+				Assert.Equal(new[] { "Customer.Name", "Total", "Show", "Hide", "PAGENR", "PAGES", "DATE", "TIME" }, fields.Items.Cast<string>());
+				Assert.Equal(new[] { "TITLE" }, d.Get<ListBox>("listBox2").Items.Cast<string>());
+				d.Text.Selection.Start = 5;
+				fields.SelectedItem = "Total";
+				Assert.Equal("1234.5", d.Get<Label>("label1").Text);
+				d.Call("listBox1_DoubleClick_1", fields, EventArgs.Empty);
+				Assert.Equal("Sum: <<Total,0.00>>.", d.BodyText);
+			}
+		}
+
+		[Fact]
+		public void ToggleReportViewRestoresTheTemplate()
+		{
+			using (FormDriver d = new FormDriver())
+			{
+				d.RunReport();
+				SplitContainer split = d.Get<SplitContainer>("splitContainer1");
+				Assert.True(split.Panel2Collapsed);
+				d.Menu("toggleReportViewToolStripMenuItem_Click");
+				Assert.False(split.Panel2Collapsed);
+				Assert.StartsWith("{TITLE} {OTHER}\nCustomer: <<Customer.Name>>", d.BodyText);
+				Assert.Equal("DORROTRA Report - " + Path.Combine(d.Dir, "template.tig"), d.Form.Text);
+				d.Menu("toggleReportViewToolStripMenuItem_Click");
+				Assert.StartsWith("Survey Report OTHER\nCustomer: ACME Ltd.", d.BodyText);
+			}
+		}
+
+		[Fact]
+		public void SavedDocumentOpensWithItsTextPageSizeAndMargins()
+		{
+			using (FormDriver d = new FormDriver())
+			{
+				d.Menu("newToolStripMenuItem_Click");
+				Assert.Equal("DORROTRA Report - <Untiteled>", d.Form.Text);
+				d.Text.Selection.Text = "Line one\nLine {two}";
+				d.Text.PageSize = new Size(1169, 827);
+				d.Text.PageMargins = new PageMargins(50, 60, 70, 80);
+				string path = Path.Combine(d.Dir, "doc.rtf");
+				Assert.True((bool)d.Call("SaveFile", path));
+				Assert.False(d.Get<bool>("needsave"));
+				d.Menu("newToolStripMenuItem_Click");
+				Assert.Equal("", d.BodyText);
+				d.Call("FileOpen", path);
+				Assert.Equal("Line one\nLine {two}", d.BodyText);
+				Assert.Equal(new Size(1169, 827), d.Text.PageSize);
+				PageMargins m = d.Text.PageMargins;
+				Assert.Equal(new[] { 50, 60, 70, 80 }, new[] { m.Left, m.Top, m.Right, m.Bottom });
+				Assert.Equal("DORROTRA Report - " + path, d.Form.Text);
+			}
+		}
+
+		[Fact]
+		public void ReplaceDialogReplacesEveryOccurrence()
+		{
+			using (FormDriver d = new FormDriver())
+			{
+				d.Menu("newToolStripMenuItem_Click");
+				d.Text.Selection.Text = "red, Red and red";
+				d.WithDialog("FindReplaceForm", f =>
+				{
+					f.Controls["findText"].Text = "red";
+					f.Controls["replaceText"].Text = "blue";
+					((CheckBox)f.Controls["matchCase"]).Checked = true;
+					((System.Windows.Forms.Button)f.Controls["replaceAll"]).PerformClick();
+					Assert.Equal("2 replaced.", f.Controls["status"].Text);
+				}, () => d.Menu("replaceToolStripMenuItem_Click"));
+				Assert.Equal("blue, Red and blue", d.BodyText);
+				d.WithDialog("FindReplaceForm", f =>
+				{
+					f.Controls["findText"].Text = "RED";
+					((System.Windows.Forms.Button)f.Controls["findNext"]).PerformClick();
+				}, () => d.Menu("findToolStripMenuItem_Click"));
+				Assert.Equal(6, d.Text.Selection.Start);
+				Assert.Equal("Red", d.Text.Selection.Text);
+			}
+		}
+
+		[Fact]
+		public void MenuStatesFollowTheViewAndTheCaret()
+		{
+			using (FormDriver d = new FormDriver())
+			{
+				ToolStripMenuItem openData = d.Get<ToolStripMenuItem>("openDataFileToolStripMenuItem");
+				d.Menu("fileToolStripMenuItem_DropDownOpening");
+				Assert.True(openData.Enabled);
+				d.RunReport();
+				d.Menu("fileToolStripMenuItem_DropDownOpening");
+				Assert.False(openData.Enabled);
+				d.Menu("formatToolStripMenuItem_DropDownOpening");
+				Assert.False(d.Get<ToolStripMenuItem>("imageToolStripMenuItem1").Enabled);
+				Assert.False(d.Get<ToolStripMenuItem>("textFrameToolStripMenuItem1").Enabled);
+				d.Menu("tableToolStripMenuItem_DropDownOpening");
+				Assert.False(d.Get<ToolStripMenuItem>("propertiesToolStripMenuItem").Enabled);
+				Assert.False(d.Get<ToolStripMenuItem>("gridlinesToolStripMenuItem").Checked);
+				d.Menu("viewToolStripMenuItem_DropDownOpening");
+				Assert.False(d.Get<ToolStripMenuItem>("headersAndFootersToolStripMenuItem").Checked);
+			}
+		}
+
+		[Fact]
+		public void MissingDataOrTemplateGivesTheMessage()
+		{
+			// Form1_Shown takes data, template and result from the command line; the test host's
+			// arguments name no such files.
+			using (FormDriver d = new FormDriver())
+			{
+				string message = null;
+				d.WithDialog("MessageBoxForm", f =>
+				{
+					message = string.Join("|", f.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic)
+						.Where(x => x.FieldType == typeof(string)).Select(x => (string)x.GetValue(f)));
+				}, () => d.Call("Form1_Shown", d.Form, EventArgs.Empty));
+				Assert.Contains("RIG or TIG file didn't exist", message);
+				Assert.Equal("", d.BodyText);
+			}
+		}
+	}
+}

@@ -503,28 +503,28 @@ namespace DALVEREX.Telnora
         }
 
         /// <summary>
-        /// Split at several parameters; returns the parts in order. Parameters outside (0,1)
-        /// are ignored.
+        /// Split at several parameters (clamped to 0..1, taken in ascending order); returns one
+        /// part more than parameters were given, zero-length parts included, all with the tag.
         /// </summary>
         public List<Arc2d> Split(List<double> ts)
         {
             List<double> sorted = new List<double>(ts);
             sorted.Sort();
+            sorted.Add(1.0);
             List<Arc2d> ret = new List<Arc2d>();
-            Arc2d rest = new Arc2d(this);
-            double done = 0.0;
-            foreach (double t in sorted)
+            double th = SignedSweep;
+            double prev = 0.0;
+            Point2d p0 = start;
+            foreach (double tt in sorted)
             {
-                if (t <= done || t >= 1.0)
-                    continue;
-                Arc2d a1, a2;
-                // The parameter is rescaled onto the remaining piece.
-                rest.Split((t - done) / (1.0 - done), out a1, out a2);
-                ret.Add(a1);
-                rest = a2;
-                done = t;
+                double t = Calc.Clamp(tt, prev, 1.0);
+                Point2d p1 = t >= 1.0 ? end : Eval(t);
+                Arc2d a = new Arc2d(p0, p1, Linear ? 0.0 : Math.Tan(th * (t - prev) / 4.0));
+                a.Tag = Tag;
+                ret.Add(a);
+                p0 = p1;
+                prev = t;
             }
-            ret.Add(rest);
             return ret;
         }
 

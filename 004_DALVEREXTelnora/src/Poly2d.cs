@@ -1038,8 +1038,10 @@ namespace DALVEREX.Telnora
             if (NodeCount <= 2)
                 return;
             Poly2d newpoly = new Poly2d ();
-            foreach (PolyPoint2d p in Points)
+            foreach (PolyPoint2d p in Points) {
                 newpoly.Add (Math.Round (p.x, Calc.LowEpsilonDigits), Math.Round (p.y, Calc.LowEpsilonDigits), p.Bulge);
+                newpoly.Last.Tag = p.Tag;
+            }
 
             newpoly.Closed = closed;
             Clear ();
@@ -1050,6 +1052,7 @@ namespace DALVEREX.Telnora
                     // The bulge of a kept edge goes on the current last node, the one where that
                     // edge starts.
                     Points[NodeCount - 1].Bulge = a.Bulge;
+                    Points[NodeCount - 1].Tag = a.Tag;
                     Add (a.End.x, a.End.y);
                 }
             }

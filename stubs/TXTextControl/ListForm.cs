@@ -26,9 +26,10 @@ namespace TXTextControl
 
 		void Apply()
 		{
-			int first = box.GetLineFromCharIndex(box.SelectionStart);
-			int last = box.GetLineFromCharIndex(box.SelectionStart + box.SelectionLength);
-			string[] lines = box.Text.Split('\n');
+			string text = box.Text;
+			int first = Paragraph(text, box.SelectionStart);
+			int last = Paragraph(text, box.SelectionStart + box.SelectionLength);
+			string[] lines = text.Split('\n');
 			int start = 0;
 			for (int i = 0; i < first; i++) start += lines[i].Length + 1;
 			int number = 1;
@@ -40,6 +41,19 @@ namespace TXTextControl
 				box.SelectedText = mark;
 				start += lines[i].Length - m.Length + mark.Length + 1;
 			}
+		}
+
+		/// <summary>
+		/// The 0-based paragraph of a text position.
+		/// </summary>
+		static int Paragraph(string text, int position)
+		{
+			int count = 0;
+			for (int i = 0; i < position && i < text.Length; i++)
+			{
+				if (text[i] == '\n') count++;
+			}
+			return count;
 		}
 	}
 }

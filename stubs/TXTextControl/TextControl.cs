@@ -497,7 +497,8 @@ namespace TXTextControl
 			int index = body.SelectionStart;
 			int line = body.GetLineFromCharIndex(index);
 			int column = index - body.GetFirstCharIndexFromLine(line);
-			statusBar.Text = string.Format("Page {0} of {1}    Line {2}    Column {3}    {4}%", 1 + line * Pages / Math.Max(1, body.Lines.Length), Pages, line + 1, column + 1, zoom);
+			int pages = Pages;
+			statusBar.Text = string.Format("Page {0} of {1}    Line {2}    Column {3}    {4}%", 1 + line * pages / Math.Max(1, body.Lines.Length), pages, line + 1, column + 1, zoom);
 		}
 
 		/// <summary>

@@ -210,6 +210,26 @@ namespace Telnora.Tests
         }
 
         [Fact]
+        public void ToleranceEdgesAndZeroLength()
+        {
+            Assert.True(new Arc2d(new Point2d(0, 0), new Point2d(1, 0), 1e-12).Linear);
+            Assert.False(new Arc2d(new Point2d(0, 0), new Point2d(1, 0), 1e-6).Linear);
+            Arc2d a = Quarter();
+            // ends count as on the arc within Epsilon, not beyond
+            Assert.True(a.IsCirclePointOnArc(new Point2d(2, -1e-7)));
+            Assert.False(a.IsCirclePointOnArc(new Point2d(2, -1e-3)));
+            // a zero-length arc has no length and its only point is the nearest
+            Arc2d z = new Arc2d(new Point2d(1, 1), new Point2d(1, 1), 0.5);
+            Assert.Equal(0.0, z.Length, 12);
+            Assert.Equal(1.0, z.Distance(new Point2d(1, 2)), 12);
+            // splitting at the ends gives zero-length parts, so every parameter makes a cut
+            List<Arc2d> parts = a.Split(new List<double> { 0.0, 1.0 });
+            Assert.Equal(3, parts.Count);
+            Assert.Equal(0.0, parts[0].Length, 12);
+            Assert.Equal(a.Length, parts[1].Length, 12);
+        }
+
+        [Fact]
         public void FlattenModes()
         {
             Arc2d a = Quarter();

@@ -72,6 +72,23 @@ namespace DALVEREX.Telnora
             // the midpoint. A zero-length line divides by zero.
             return a.Dot(b) / a.SquaredLength;
         }
+        /// <summary>
+        /// The point of the segment nearest to pt: the projection, clamped to Start and End.
+        /// </summary>
+        public Point3d ClosestPoint(Point3d pt)
+        {
+            Vector3d a = p1 - p0;
+            if (a.SquaredLength == 0)
+                return new Point3d(p0);
+            return Eval(Calc.Clamp(a.Dot(pt - p0) / a.SquaredLength, 0.0, 1.0));
+        }
+        /// <summary>
+        /// Distance from pt to the segment (not to the infinite line).
+        /// </summary>
+        public double Distance(Point3d pt)
+        {
+            return pt.Distance(ClosestPoint(pt));
+        }
         public Point3d Eval(double param)
         {
             double x = p0.x + (p1.x - p0.x) * param;

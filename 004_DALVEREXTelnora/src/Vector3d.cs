@@ -368,6 +368,14 @@ namespace DALVEREX.Telnora
         }
 
         /// <summary>
+        /// Linear interpolation: this at t = 0, to at t = 1.
+        /// </summary>
+        public Vector3d Interpolate(Vector3d to, double t)
+        {
+            return new Vector3d(x + (to.x - x) * t, y + (to.y - y) * t, z + (to.z - z) * t);
+        }
+
+        /// <summary>
         /// Calculate the angle between two vectors.
         /// </summary>
         /// <param name="vec">Other vector.</param>

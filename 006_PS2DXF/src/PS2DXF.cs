@@ -139,6 +139,12 @@ namespace PS2DXF
 		/// </summary>
 		private Region2d GraphicsPathToRegion(GraphicsPath gpath)
 		{
+			// libgdiplus's Flatten drops the close flag of curved figures, so the flags are read first.
+			List<bool> closed = new List<bool>();
+			foreach (byte t in gpath.PathData.Types)
+				if (t == (byte)PathPointType.Start) closed.Add(false);
+				else if ((t & (byte)PathPointType.CloseSubpath) != 0) closed[closed.Count - 1] = true;
+			int figure = -1;
 			// Flatten changes gpath in place, so afterwards the path holds only straight segments.
 			gpath.Flatten(idmat, 0.01f);
 			PathData pd = gpath.PathData;
@@ -154,8 +160,10 @@ namespace PS2DXF
 				{
 					if (tempp.NodeCount >= 2)
 					{
+						tempp.Closed = closed[figure];
 						reg.Add(tempp);
 					}
+					figure++;
 					tempp.Clear();
 					tempp.Add((double)pd.Points[i].X, (double)pd.Points[i].Y);
 				}
@@ -177,6 +185,7 @@ namespace PS2DXF
 			// This keeps the last subpath if it was never explicitly closed.
 			if (tempp.NodeCount >= 2)
 			{
+				tempp.Closed = closed[figure];
 				reg.Add(tempp);
 			}
 

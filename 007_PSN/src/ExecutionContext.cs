@@ -276,7 +276,7 @@ namespace PSN
             // non-empty stack is a no-op.
             if (num > opstack.Count)
             {
-                throw new Exception("stackunderflow");
+                throw new Stop(PostScriptError.stackunderflow, "PopOp => tried to pop below stack");
             }
             if (num <= 0) return;
             opstack.RemoveRange(opstack.Count - num, num);

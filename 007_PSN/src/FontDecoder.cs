@@ -61,7 +61,7 @@ namespace PSN
                     return new Type99Decoder(font);
             }
 
-            throw new Exception("Decoder for font type " + fonttype + " not available");
+            throw new Stop(PostScriptError.invalidfont, "Decoder for font type " + fonttype + " not available");
         }
 
         internal TAny GetEncodingName(int index)

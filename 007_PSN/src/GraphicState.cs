@@ -82,11 +82,8 @@ namespace PSN
 			// Ctm and path are deep-copied so that a saved state is unaffected by later drawing.
 			gs.ctm = new Matrix2d(ctm);
 			gs.path = new Path(path);
-			// When the source has no current point, the target keeps whatever point it had before.
-			if(currentdevicepoint != null)
-			{
-				gs.currentdevicepoint = new Point2d(currentdevicepoint);
-			}
+			gs.currentdevicepoint = currentdevicepoint == null ? null : new Point2d(currentdevicepoint);
+			gs.fontdecoder = fontdecoder;
 			gs.device = device;
 			gs.currentcolorspace = currentcolorspace;
 			gs.currentgray = currentgray;

@@ -39,6 +39,9 @@ namespace PSN
             OpMath.Register(this);
             OpStringDictArray.Register(this);
             OpAttrib.Register(this);
+            OpFile.Register(this);
+            OpVM.Register(this);
+            OpResource.Register(this);
 
             systemdict.Put(new TName("systemdict", true), systemdict);
             systemdict.Put(new TName("globaldict", true), globaldict);

@@ -48,6 +48,14 @@ namespace PSN
             else
                 throw new Stop(PostScriptError.typecheck, "findfont wants name or string object for id");
 
+            // A font that the program defined (definefont) is found by its name first.
+            TAny defined = ps.FontDirectory.TryGet(keyObj);
+            if (defined != null)
+            {
+                ps.PushOp(defined);
+                return;
+            }
+
             fd = new TDict(ps.GlobalMemory, 10);
             fd.Put(new TName("FontType", true), new TInt(99));
 

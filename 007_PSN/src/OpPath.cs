@@ -432,7 +432,7 @@ namespace PSN
 				if (cp > 0)
 				{
 					// Start of the subpath, notify the user of the initial co-ordinates.
-					PathPoint p1 = sp.Points[0];
+					PathPoint p1 = new PathPoint(sp.Points[0]);
 					((Geometry2d) p1).Transform(m);
 					ps.PushOp(new TReal(p1.x));
 					ps.PushOp(new TReal(p1.y));
@@ -445,7 +445,7 @@ namespace PSN
 						PathPointType pt = sp.Points[i].Type;
 						if (pt == PathPointType.LineTo)
 						{
-							p1 = sp.Points[i+1];
+							p1 = new PathPoint(sp.Points[i+1]);
 							((Geometry2d) p1).Transform(m);
 							ps.PushOp(new TReal(p1.x));
 							ps.PushOp(new TReal(p1.y));
@@ -455,9 +455,9 @@ namespace PSN
 						else
 						if (pt == PathPointType.CurveTo)
 						{
-							PathPoint p2 = sp.Points[i+1];
-							PathPoint p3 = sp.Points[i+2];
-							PathPoint p4 = sp.Points[i+3];
+							PathPoint p2 = new PathPoint(sp.Points[i+1]);
+							PathPoint p3 = new PathPoint(sp.Points[i+2]);
+							PathPoint p4 = new PathPoint(sp.Points[i+3]);
 							((Geometry2d) p2).Transform(m);
 							((Geometry2d) p3).Transform(m);
 							((Geometry2d) p4).Transform(m);

@@ -95,7 +95,7 @@ public class Path
 
 	public void Reverse()
 	{
-		throw new System.NotImplementedException("Path reverse not yet implemented");
+		throw new Stop(PostScriptError.unregistered, "Path reverse not yet implemented");
 	}
 
 	public GraphicsPath ToGraphicsPath()

@@ -48,7 +48,7 @@ namespace PSN
 		{
 			// The dictionary must be writeable before a key can be stored.
 			if (!IsWriteable())
-				throw new Exception("invalidaccess");
+				throw new Stop(PostScriptError.invalidaccess, "TDict.Put => dictionary is read only");
 
 			Hashtable[key] = val;
 		}

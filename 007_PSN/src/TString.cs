@@ -51,7 +51,7 @@ namespace PSN
             TString res = t as TString;
             if (res == null)
             {
-                throw new Exception("typecheck");
+                throw new Stop(PostScriptError.typecheck, "String expected but got " + t.TypeString);
             }
             return res;
         }

@@ -98,7 +98,7 @@ namespace PSN
                         done = true;
                         break;
                     case ')':
-                        throw new Exception("syntaxerror");
+                        throw new Stop(PostScriptError.syntaxerror, "unexpected end of input or unmatched ) or }");
                     case 0:
                     case 8:
                     case 9:
@@ -197,7 +197,7 @@ namespace PSN
             {
                 int ch = src.ReadChar();
                 if (ch < 0)
-                    throw new Exception("syntaxerror");
+                    throw new Stop(PostScriptError.syntaxerror, "unexpected end of input or unmatched ) or }");
                 else if (ch == ')')
                     level--;
                 else if (ch == '(')
@@ -340,7 +340,7 @@ namespace PSN
                 buffer.Clear();
                 TokenizerResult tr = Token(ps, src, out obj);
                 if (tr == TokenizerResult.EOF)
-                    throw new Exception("syntaxerror");
+                    throw new Stop(PostScriptError.syntaxerror, "unexpected end of input or unmatched ) or }");
                 if (tr == TokenizerResult.PROCEDURE_END)
                     break;
 
@@ -472,7 +472,7 @@ namespace PSN
                     case '}':
                         if (procbalance <= 0)
                         {
-                            throw new Exception("syntaxerror");
+                            throw new Stop(PostScriptError.syntaxerror, "unexpected end of input or unmatched ) or }");
                         }
                         src.ReadChar();
                         procbalance--;
@@ -485,7 +485,7 @@ namespace PSN
                         res = new TName(new string((char)src.ReadChar(), 1), false);
                         return TokenizerResult.NAME;
                     case ')':
-                        throw new Exception("syntaxerror");
+                        throw new Stop(PostScriptError.syntaxerror, "unexpected end of input or unmatched ) or }");
                     case '%':
                         src.ReadChar();
                         ReadComment(src);

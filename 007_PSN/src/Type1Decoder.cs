@@ -136,6 +136,7 @@ namespace PSN
             // Glyph coordinates are in character space, so FontMatrix is applied ahead of the
             // current ctm. The old ctm is restored before EndGlyph.
             ps.GraphicState.ctm = FontMatrixMatrix * ps.GraphicState.ctm;
+            p = ps.GraphicState.CurrentPoint;   // the start point in character space, as the width is
             ExecuteEncryptedCharString(ps, charstr);
             // If the charstring has no hsbw, charwidthx stays at int.MinValue and this offset
             // becomes huge.
@@ -172,9 +173,9 @@ namespace PSN
             // The charstring is cloned so that reading through it does not advance the font's own
             // copy.
             TString source = charstr.Clone() as TString;
-            // 0x10F2 (4330) is the charstring decryption key, and every charstring and subroutine
+            // 4330 is the charstring decryption key, and every charstring and subroutine
             // starts from it.
-            ushort seed = 0x10F2;    // r
+            ushort seed = 4330;    // r
             int i;
             for (i = 0; i < decryptskip; i++)
             {
@@ -206,7 +207,7 @@ namespace PSN
             // Each call, including each subroutine, decrypts from a fresh clone with a fresh key,
             // because every Subrs entry is encrypted on its own.
             TString source = charstring.Clone() as TString;
-            ushort seed = 0x10F2;    // r
+            ushort seed = 4330;    // r
             int i;
             for (i = 0; i < decryptskip; i++)
             {

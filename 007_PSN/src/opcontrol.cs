@@ -49,10 +49,9 @@ namespace PSN
 					int ii = i.IntValue;
 					int ii_increment = increment.IntValue;
 					int ii_limit = limit.IntValue;
-					// A zero step would loop forever, so it is rejected as an ordinary exception
-					// rather than a PostScript error.
+					// A zero step would loop forever, so it is rejected as a stackoverflow error.
 					if(ii_increment == 0)
-						throw new Exception("stackoverflow");
+						throw new Stop(PostScriptError.stackoverflow, "for => zero increment");
 					// Only one of the two loops can run, chosen by the sign of the step. For
 					// example, 1 1 3 pushes 1, 2 and 3, and 3 -1 1 pushes 3, 2 and 1.
 					while(ii<=ii_limit && ii_increment>0)
@@ -76,7 +75,7 @@ namespace PSN
 					// Steps smaller than 1e-6 in magnitude count as zero, which guards against an
 					// effectively endless real loop.
 					if(Math.Abs(ri_increment) < 0.000001)
-						throw new Exception("stackoverflow");
+						throw new Stop(PostScriptError.stackoverflow, "for => zero increment");
 					while(ri<=ri_limit && ri_increment>0)
 					{
 						ps.PushOp(new TReal(ri));

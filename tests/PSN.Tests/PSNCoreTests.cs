@@ -103,6 +103,19 @@ namespace PSN.Tests
         }
 
         [Fact]
+        public void CopyOfAFileObjectStillReadsTheFile()
+        {
+            string file = System.IO.Path.GetTempFileName();
+            System.IO.File.WriteAllText(file, "% drawing\n0 0 moveto 5 5 lineto stroke");
+            RecordingDevice dev = new RecordingDevice();
+            ExecutionContext ctx = new ExecutionContext(new Interpreter(dev));
+            ctx.PushOp(TFile.CreateFromFile(file));
+            ctx.DoString("dup cvx exec");
+            System.IO.File.Delete(file);
+            Assert.Equal(new double[] { 0, 0, 5, 5 }, Xy(dev.Painted.Single().SubPaths.Single()));
+        }
+
+        [Fact]
         public void MatrixOperatorsTransformUserSpaceOntoTheDeviceMatrix()
         {
             RecordingDevice dev = new RecordingDevice();
@@ -140,7 +153,9 @@ namespace PSN.Tests
             Run(dev,
                 "1 0 0 setrgbcolor 3 setlinewidth 0 0 moveto 5 0 lineto stroke " +
                 "0.5 setgray 0 0 moveto 5 0 lineto 5 5 lineto fill " +
-                "0 1 1 0 setcmykcolor 0 0 moveto 5 5 lineto 0 5 lineto eofill");
+                "0 1 1 0 setcmykcolor 0 0 moveto 5 5 lineto 0 5 lineto eofill " +
+                "nulldevice 0 0 moveto 5 5 lineto stroke");
+            // what is painted after nulldevice goes nowhere
             Assert.Equal(3, dev.Painted.Count);
             Assert.False(dev.Painted[0].Fill);
             Assert.Equal(Color.FromArgb(255, 0, 0).ToArgb(), dev.Painted[0].Color.ToArgb());

@@ -87,10 +87,9 @@ namespace PSN.Tests
             Assert.Equal(13, polys.Count);
             Assert.Equal(new[] { 1, 5, 94, 8, 30 }, polys.Take(5).Select(p => p.Color));
             Assert.All(polys.Skip(5), p => Assert.Equal(7, p.Color));
-            Assert.True(polys[0].Closed);
-            Assert.True(polys[1].Closed);
-            Assert.False(polys[2].Closed);
-            Assert.True(polys[4].Closed);
+            // only the curve is open; the ellipse and the glyph outlines are closed
+            Assert.Equal(new[] { true, true, false, true, true }, polys.Take(5).Select(p => p.Closed));
+            Assert.All(polys.Skip(5), p => Assert.True(p.Closed));
 
             // 72 72 .. 523 770 points is 25.4 25.4 .. 184.5 271.6 mm
             Assert.Equal(new[] { 25.4, 25.4, 184.503, 25.4, 184.503, 271.639, 25.4, 271.639 },

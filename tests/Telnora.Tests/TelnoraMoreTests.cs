@@ -12,6 +12,22 @@ namespace Telnora.Tests
     public class TelnoraMoreTests
     {
         [Fact]
+        public void ReadmeExampleOffsetsABulgedOutline()
+        {
+            // The README's library example, as written there.
+            Poly2d d = new Poly2d();
+            d.Add(0, 0);
+            d.Add(4, 0);
+            d.Add(4, 2, 1.0);   // bulge 1: a half circle from (4,2) over to (0,2)
+            d.Add(0, 2);
+            d.Closed = true;
+            Poly2d bigger = d.Offset(1.0, OffsetGapType.Round, 10.0);
+            // area + perimeter * 1 + pi * 1^2 for a convex outline
+            Assert.Equal(8 + 2 * Math.PI, d.Area, 9);
+            Assert.Equal(16 + 5 * Math.PI, bigger.Area, 9);
+        }
+
+        [Fact]
         public void Rat64StaysExactPastLongRange()
         {
             Rat64 third = Rat64.One / (Rat64.One + Rat64.One + Rat64.One);

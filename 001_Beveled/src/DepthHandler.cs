@@ -8,14 +8,14 @@ namespace Beveled
     {
         public bool Write
         {
-            set { OpenTK.Graphics.GL.DepthMask(value); }
+            set { OpenTK.Graphics.OpenGL.GL.DepthMask(value); }
         }
         public bool Read
         {
             set
             {
-                if (value) OpenTK.Graphics.GL.Enable(OpenTK.Graphics.EnableCap.DepthTest);
-                else OpenTK.Graphics.GL.Disable(OpenTK.Graphics.EnableCap.DepthTest);
+                if (value) OpenTK.Graphics.OpenGL.GL.Enable(OpenTK.Graphics.OpenGL.EnableCap.DepthTest);
+                else OpenTK.Graphics.OpenGL.GL.Disable(OpenTK.Graphics.OpenGL.EnableCap.DepthTest);
             }
         }
     }

@@ -1,5 +1,5 @@
 using System;
-using OpenTK.Graphics;
+using OpenTK.Graphics.OpenGL;
 
 namespace Beveled
 {

@@ -6,7 +6,6 @@ using OpenTK.Input;
 
 using Orbit;
 using DALVEREX;
-using DALVEREX.OBJects;
 using DALVEREX.Telnora;
 
 namespace Beveled

@@ -18,15 +18,46 @@ namespace PSN
         #region Files
 
         /// <summary>
-        /// Operand "currentfile" : - currentfile file. The file being read is returned itself
-        /// (made literal), so what is read from it is no longer read as program text.
+        /// The next byte, -1 at the end. A filter tells its end by EOF only.
+        /// </summary>
+        private static int Next(TFile f)
+        {
+            return f.EOF() ? -1 : f.ReadChar();
+        }
+
+        /// <summary>
+        /// The file that a SharedFile reads, for the position and the open state
+        /// </summary>
+        private static TFile Plain(TFile f)
+        {
+            return f is SharedFile ? ((SharedFile)f).File : f;
+        }
+
+        /// <summary>
+        /// The whole file, byte for byte, as a file object open for reading
+        /// </summary>
+        private static TFile Open(string name, string op)
+        {
+            byte[] data;
+            try
+            {
+                data = File.ReadAllBytes(name);
+            }
+            catch (Exception)
+            {
+                throw new Stop(PostScriptError.undefinedfilename, op + " => cannot open '" + name + "'");
+            }
+            return TFile.CreateFromString(Encoding.GetEncoding(28591).GetString(data));
+        }
+
+        /// <summary>
+        /// Operand "currentfile" : - currentfile file. Reading from it reads the file being run,
+        /// so what is read is no longer read as program text.
         /// </summary>
         public static void currentfile(
             ExecutionContext ps)
         {
-            TFile f = ps.CurrentFile;
-            f.Literal = true;
-            ps.PushOp(f);
+            ps.PushOp(new SharedFile(ps.CurrentFile));
         }
 
         /// <summary>
@@ -40,17 +71,9 @@ namespace PSN
             string access = ps.ReadString(-1).ToNetString();
             if (!access.StartsWith("r"))
                 throw new Stop(PostScriptError.invalidfileaccess, "file => only reading files is supported, not '" + access + "'");
-            byte[] data;
-            try
-            {
-                data = File.ReadAllBytes(name);
-            }
-            catch (Exception)
-            {
-                throw new Stop(PostScriptError.undefinedfilename, "file => cannot open '" + name + "'");
-            }
+            TFile f = Open(name, "file");
             ps.PopOp(2);
-            ps.PushOp(TFile.CreateFromString(Encoding.GetEncoding(28591).GetString(data)));
+            ps.PushOp(new SharedFile(f));
         }
 
         /// <summary>
@@ -72,7 +95,7 @@ namespace PSN
         {
             TFile f = ps.ReadFile(-1);
             ps.PopOp(1);
-            int c = f.ReadChar();
+            int c = Next(f);
             if (c >= 0)
                 ps.PushOp(new TInt(c));
             ps.PushOp(new TBool(c >= 0));
@@ -92,7 +115,7 @@ namespace PSN
             ps.PopOp(2);
             int n = 0;
             int c;
-            while (n < s.Length && (c = f.ReadChar()) >= 0)
+            while (n < s.Length && (c = Next(f)) >= 0)
                 s.Put(n++, (char)c);
             ps.PushOp(s.SubString(0, n));
             ps.PushOp(new TBool(n == s.Length));
@@ -114,7 +137,7 @@ namespace PSN
             int hi = -1;
             while (n < s.Length)
             {
-                int c = f.ReadChar();
+                int c = Next(f);
                 if (c < 0)
                     break;
                 int v;
@@ -151,12 +174,12 @@ namespace PSN
             bool eol = false;
             while (true)
             {
-                int c = f.ReadChar();
+                int c = Next(f);
                 if (c < 0)
                     break;
                 if (c == '\n' || c == '\r')
                 {
-                    if (c == '\r' && f.PeekChar() == '\n')
+                    if (c == '\r' && !f.EOF() && f.PeekChar() == '\n')
                         f.ReadChar();
                     eol = true;
                     break;
@@ -175,7 +198,7 @@ namespace PSN
         public static void bytesavailable(
             ExecutionContext ps)
         {
-            TFile f = ps.ReadFile(-1);
+            TFile f = Plain(ps.ReadFile(-1));
             ps.PopOp(1);
             if (f.EOF() || f.GetType() != typeof(TFile))
                 ps.PushOp(new TInt(-1));
@@ -208,7 +231,7 @@ namespace PSN
                 ps.PushOp(new TBool(true));
                 return;
             }
-            TFile f = TFile.Cast(t);
+            TFile f = Plain(TFile.Cast(t));
             ps.PopOp(1);
             // a filter is open until it is closed or its data ends
             ps.PushOp(new TBool(f.GetType() == typeof(TFile) ? f.IsOpen() : !f.EOF()));
@@ -220,7 +243,7 @@ namespace PSN
         public static void fileposition(
             ExecutionContext ps)
         {
-            TFile f = ps.ReadFile(-1);
+            TFile f = Plain(ps.ReadFile(-1));
             if (f.GetType() != typeof(TFile))
                 throw new Stop(PostScriptError.ioerror, "fileposition => a filter has no position");
             ps.PopOp(1);
@@ -233,7 +256,7 @@ namespace PSN
         public static void setfileposition(
             ExecutionContext ps)
         {
-            TFile f = ps.ReadFile(-2);
+            TFile f = Plain(ps.ReadFile(-2));
             int pos = ps.ReadInt(-1);
             if (f.GetType() != typeof(TFile))
                 throw new Stop(PostScriptError.ioerror, "setfileposition => a filter has no position");
@@ -250,10 +273,7 @@ namespace PSN
         public static void run(
             ExecutionContext ps)
         {
-            string name = ps.ReadString(-1).ToNetString();
-            if (!File.Exists(name))
-                throw new Stop(PostScriptError.undefinedfilename, "run => cannot open '" + name + "'");
-            TFile f = TFile.CreateFromFile(name);
+            TFile f = Open(ps.ReadString(-1).ToNetString(), "run");
             ps.PopOp(1);
             f.Literal = false;
             int mark = ps.ExecStack.Count;
@@ -306,7 +326,7 @@ namespace PSN
             if (count < 0 || eod.Length == 0)
                 throw new Stop(PostScriptError.rangecheck, "filter => SubFileDecode needs a count of 0 or more and a marker string");
             ps.PopOp(used);
-            ps.PushOp(new SubFileDecoder(source, eod.CVSString().ToCharArray(), count));
+            ps.PushOp(new SharedFile(new SubFileDecoder(source, eod.CVSString().ToCharArray(), count)));
         }
 
         /// <summary>

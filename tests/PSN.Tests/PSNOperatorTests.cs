@@ -174,22 +174,14 @@ namespace PSN.Tests
                 "closepath stroke\n" +
                 "pts length 5 eq { 0 setgray 150 mm 150 mm 20 mm box } if\n" +
                 "showpage\n");
-            TextWriter old = Console.Out;
-            StringWriter sw = new StringWriter();
-            Console.SetOut(sw);
-            int rc;
-            try
-            {
-                rc = (int)typeof(DXFOutDevice).Assembly.EntryPoint.Invoke(null, new object[] { new[] { ps, dxf } });
-            }
-            finally
-            {
-                Console.SetOut(old);
-            }
-            Assert.True(rc == 0, sw.ToString());
+            // The program's console output is left alone: other test classes redirect Console.Out
+            // while they run, and a redirection here could take their output.
+            Assert.Equal(0, typeof(DXFOutDevice).Assembly.EntryPoint.Invoke(null, new object[] { new[] { ps, dxf } }));
 
             // Each POLYLINE: its colour (62), closed flag (70) and the x y of its VERTEX records.
             string[] l = File.ReadAllLines(dxf).Select(s => s.Trim()).ToArray();
+            File.Delete(ps);
+            File.Delete(dxf);
             List<Poly> polys = new List<Poly>();
             bool vertex = false;
             for (int i = 0; i + 1 < l.Length; i += 2)

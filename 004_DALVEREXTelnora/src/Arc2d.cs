@@ -337,12 +337,11 @@ namespace DALVEREX.Telnora
 
         /// <summary>
         /// True if a point of the carrier circle (or line) lies within the arc's span, ends
-        /// included.
+        /// included. The test is on the angle alone, with no tolerance: BSweep snaps points and
+        /// counts on a point just outside the span being outside.
         /// </summary>
         public bool IsCirclePointOnArc(Point2d p)
         {
-            if (p.Distance(start) <= Calc.Epsilon || p.Distance(end) <= Calc.Epsilon)
-                return true;
             if (Linear)
             {
                 double t = new Line2d(start, end).Param(p);
@@ -577,7 +576,7 @@ namespace DALVEREX.Telnora
         /// <summary>
         /// Appends a polyline within tol of the arc to dst. Inside puts the vertices on the arc
         /// (chords inside), Outside puts the polyline outside the arc (tangent edges), Optimal
-        /// splits the error evenly. addStart and addEnd say whether Start and End themselves
+        /// splits the error evenly between both sides. addStart and addEnd say whether Start and End themselves
         /// are appended.
         /// </summary>
         public void Flatten(Poly2d dst, double tol, FlattenMode mode, bool addStart, bool addEnd)
@@ -590,16 +589,18 @@ namespace DALVEREX.Telnora
                 Point2d c = Center;
                 double r = Radius, a0 = StartAngle, step = SignedSweep / n;
                 double half = Math.Abs(step) / 2.0;
-                if (mode == FlattenMode.Outside)
+                if (mode == FlattenMode.Inside)
                 {
-                    for (int k = 0; k < n; k++)
-                        dst.Add(c.Polar(a0 + step * (k + 0.5), r / Math.Cos(half)));
+                    for (int k = 1; k < n; k++)
+                        dst.Add(c.Polar(a0 + step * k, r));
                 }
                 else
                 {
-                    double rr = mode == FlattenMode.Optimal ? 2.0 * r / (1.0 + Math.Cos(half)) : r;
-                    for (int k = 1; k < n; k++)
-                        dst.Add(c.Polar(a0 + step * k, rr));
+                    // The vertices sit between the points of tangency (Outside), or at the radius
+                    // where the chords dip inside as far as the vertices stick out (Optimal).
+                    double rr = mode == FlattenMode.Outside ? r / Math.Cos(half) : 2.0 * r / (1.0 + Math.Cos(half));
+                    for (int k = 0; k < n; k++)
+                        dst.Add(c.Polar(a0 + step * (k + 0.5), rr));
                 }
             }
             if (addEnd)

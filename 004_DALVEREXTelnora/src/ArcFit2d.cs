@@ -32,7 +32,7 @@ namespace DALVEREX.Telnora
                 int mi = hi;
                 // Binary search for the farthest end index from c whose span still fits an arc.
                 // This assumes that if a longer span fits, the shorter ones do too.
-                while (lo < hi)
+                while (lo + 1 < hi)
                 {
                     if (mi - c < 2)
                         break; 

@@ -19,6 +19,9 @@ namespace Telnora.Tests
             Region2d both = A();
             both.Add(B()[0]);
             Assert.Equal(7.0, Shapes.Area(PolyClip2d.Union(both)), 6);
+            // two unit disks a radius apart (PolyClip2d rounds its nodes to LowEpsilonDigits)
+            double lens = 2 * Math.PI / 3 - Math.Sqrt(3) / 2;
+            Assert.Equal(lens, Shapes.Area(PolyClip2d.Intersect(new Region2d(Shapes.Circle(0, 0, 1)), new Region2d(Shapes.Circle(1, 0, 1)))), 3);
             // a circle inside the square adds nothing to it
             Region2d withCircle = A();
             withCircle.Add(Shapes.Circle(1, 1, 0.5));

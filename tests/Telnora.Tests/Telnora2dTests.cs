@@ -215,9 +215,10 @@ namespace Telnora.Tests
             Assert.True(new Arc2d(new Point2d(0, 0), new Point2d(1, 0), 1e-12).Linear);
             Assert.False(new Arc2d(new Point2d(0, 0), new Point2d(1, 0), 1e-6).Linear);
             Arc2d a = Quarter();
-            // ends count as on the arc within Epsilon, not beyond
-            Assert.True(a.IsCirclePointOnArc(new Point2d(2, -1e-7)));
-            Assert.False(a.IsCirclePointOnArc(new Point2d(2, -1e-3)));
+            // the ends count as on the arc, a circle point just before the start does not
+            Assert.True(a.IsCirclePointOnArc(new Point2d(2, 0)));
+            Assert.True(a.IsCirclePointOnArc(new Point2d(0, 2)));
+            Assert.False(a.IsCirclePointOnArc(new Point2d(0, 0).Polar(-1e-7, 2)));
             // a zero-length arc has no length and its only point is the nearest
             Arc2d z = new Arc2d(new Point2d(1, 1), new Point2d(1, 1), 0.5);
             Assert.Equal(0.0, z.Length, 12);
@@ -248,6 +249,11 @@ namespace Telnora.Tests
             }
             Poly2d fine = a.Flatten(1.0, Math.PI / 16);
             Assert.Equal(9, fine.NodeCount);
+            // a circle flattened inside, optimal and outside: the areas bracket π r²
+            Circle2d c = new Circle2d(0, 0, 1);
+            double ain = c.Flatten(0.001, FlattenMode.Inside).Area, aopt = c.Flatten(0.001, FlattenMode.Optimal).Area, aout = c.Flatten(0.001, FlattenMode.Outside).Area;
+            Assert.True(ain < aopt && aopt < Math.PI && Math.PI < aout);
+            Assert.InRange(aout - ain, 0.001, 0.02);
         }
     }
 
@@ -294,6 +300,19 @@ namespace Telnora.Tests
             Assert.True(c.Contains(new Point2d(0.9, 0.0)));
             Assert.False(c.Contains(new Point2d(0.9, 0.9)));
             Assert.Equal(1.0, c.Distance(new Point2d(0, 2)), 9);
+        }
+
+        [Fact]
+        public void ArcFitOfRegularPolygon()
+        {
+            Poly2d p = new Poly2d();
+            for (int i = 0; i < 64; i++)
+                p.Add(Point2d.Origo.Polar(i * Math.PI / 32, 5));
+            p.Closed = true;
+            Poly2d fit = p.ArcFit(0.01);
+            Assert.InRange(fit.NodeCount, 2, 4);
+            Assert.Equal(25 * Math.PI, fit.Area, 1);
+            Assert.All(fit.Points, n => Assert.Equal(5.0, n.Distance(Point2d.Origo), 9));
         }
 
         [Fact]
@@ -411,6 +430,14 @@ namespace Telnora.Tests
             Region2d both = A();
             both.Add(B()[0]);
             Assert.Equal(7.0, Shapes.Area(both.Union()), 6);
+            // two unit disks a radius apart: the lens is 2π/3 - √3/2
+            double lens = 2 * Math.PI / 3 - Math.Sqrt(3) / 2;
+            Region2d disks = new Region2d(Shapes.Circle(0, 0, 1), Shapes.Circle(1, 0, 1));
+            Assert.Equal(2 * Math.PI - lens, Shapes.Area(disks.Union()), 5);
+            Boolean2d bi = new Boolean2d();
+            bi.Add(Shapes.Circle(0, 0, 1), 0);
+            bi.Add(Shapes.Circle(1, 0, 1), 1);
+            Assert.Equal(lens, Shapes.Area(bi.Compute(Boolean2d.BIntersect)), 5);
         }
 
         [Fact]

@@ -232,16 +232,8 @@ namespace PSN.Tests
             string ps = System.IO.Path.GetTempFileName();
             string dxf = System.IO.Path.GetTempFileName();
             File.WriteAllText(ps, "%!PS\nnewpath 300 400 50 0 360 arc fill\nshowpage\n");
-            TextWriter old = Console.Out;
-            Console.SetOut(new StringWriter());
-            try
-            {
-                Assert.Equal(0, typeof(DXFOutDevice).Assembly.EntryPoint.Invoke(null, new object[] { new[] { ps, dxf } }));
-            }
-            finally
-            {
-                Console.SetOut(old);
-            }
+            // Console.Out is left alone: other test classes redirect it in parallel
+            Assert.Equal(0, typeof(DXFOutDevice).Assembly.EntryPoint.Invoke(null, new object[] { new[] { ps, dxf } }));
             string[] l = File.ReadAllLines(dxf).Select(x => x.Trim()).ToArray();
             File.Delete(ps);
             File.Delete(dxf);

@@ -373,11 +373,19 @@ namespace DALVEREX.Telnora
         }
 
         /// <summary>
-        /// True if p lies on the arc within Calc.Epsilon.
+        /// True if p lies inside the circular segment, the area between the chord and the arc:
+        /// within the circle and on the side of the chord that the arc bulges to. A straight
+        /// segment encloses no area.
         /// </summary>
         public bool SegmentContains(Point2d p)
         {
-            return Distance(p) <= Calc.Epsilon;
+            if (Linear)
+                return false;
+            double r = Radius;
+            if (Center.SquaredDistance(p) > r * r)
+                return false;
+            // A counter-clockwise arc bulges to the right of its chord.
+            return p.Side(start, end, 0.0) == (bulge > 0 ? DALVEREX.Telnora.Side.Right : DALVEREX.Telnora.Side.Left);
         }
 
         /// <summary>

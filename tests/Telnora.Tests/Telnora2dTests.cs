@@ -201,7 +201,9 @@ namespace Telnora.Tests
             Point2d cp = a.ClosestPoint(new Point2d(3, 3));
             Assert.Equal(Math.Sqrt(2), cp.x, 12);
             Assert.Equal(new Point2d(2, 0).Distance(new Point2d(3, -1)), a.Distance(new Point2d(3, -1)), 12);
-            Assert.True(a.SegmentContains(a.Eval(0.3)));
+            Assert.True(a.SegmentContains(new Point2d(1.6, 1.0)));     // between chord and arc
+            Assert.False(a.SegmentContains(new Point2d(0.5, 0.5)));    // the other side of the chord
+            Assert.False(a.SegmentContains(new Point2d(1.9, 1.9)));    // outside the circle
             Assert.False(a.IsCirclePointOnArc(new Point2d(-2, 0)));
             // segment area and centroid of a half disk
             Arc2d h = new Arc2d(new Point2d(1, 0), new Point2d(-1, 0), 1.0);
@@ -296,8 +298,20 @@ namespace Telnora.Tests
             Assert.Equal(0.5, cp.y, 12);
             Assert.Equal(1, sq.ClosestSegment(new Point2d(3, 0.5)));
             Assert.Equal(1.0, sq.Distance(new Point2d(3, 0.5)), 12);
+            // a square with a half disk on its right side
+            Poly2d d = Shapes.Rect(0, 0, 2, 2);
+            d[1].Bulge = 1.0;
+            Assert.True(d.Contains(new Point2d(2.5, 1.2)));
+            Assert.False(d.Contains(new Point2d(2.9, 1.8)));
+            InsidePoly2d ip = new InsidePoly2d();
+            ip.Add(d);
+            ip.Prepare();
+            Assert.True(ip.Inside(new Point2d(2.5, 1.2)));
+            Assert.True(ip.Inside(new Point2d(1, 1)));
+            Assert.False(ip.Inside(new Point2d(2.9, 1.8)));
             Poly2d c = Shapes.Circle(0, 0, 1);
             Assert.True(c.Contains(new Point2d(0.9, 0.0)));
+            Assert.True(c.Contains(new Point2d(0.5, 0.5)));
             Assert.False(c.Contains(new Point2d(0.9, 0.9)));
             Assert.Equal(1.0, c.Distance(new Point2d(0, 2)), 9);
         }

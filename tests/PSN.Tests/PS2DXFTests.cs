@@ -6,6 +6,9 @@ using System.Linq;
 using PS2DXF;
 using Xunit;
 
+// These tests redirect Console.Out, which the test classes share: run them one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace PSN.Tests
 {
     /// <summary>

@@ -15,5 +15,15 @@ namespace TXTextControl
 
 		public int StartNumber { get; }
 		public NumberFormat NumberFormat { get; }
+
+		internal Anchor Anchor { get; set; }
+
+		/// <summary>
+		/// The text of the field on a page (1-based).
+		/// </summary>
+		internal string TextOn(int page)
+		{
+			return (StartNumber + page - 1).ToString();
+		}
 	}
 }

@@ -71,6 +71,7 @@ namespace TXTextControl
 			body.MouseWheel += (s, e) => OnMouseWheel(e);
 			body.VScroll += (s, e) => VScroll?.Invoke(this, EventArgs.Empty);
 			BackColor = Color.White;
+			InitParts();
 		}
 
 		/// <summary>
@@ -236,9 +237,9 @@ namespace TXTextControl
 			using (FindReplaceForm f = new FindReplaceForm(this, true)) f.ShowDialog(FindForm());
 		}
 
-		public void Cut() { active.Cut(); }
-		public void Copy() { active.Copy(); }
-		public void Paste() { active.Paste(); }
+		public void Cut() { CopyTableRows(active.Cut); }
+		public void Copy() { CopyTableRows(active.Copy); }
+		public void Paste() { if (!PasteTableRows()) active.Paste(); }
 		public void Undo() { active.Undo(); }
 		public void Redo() { active.Redo(); }
 		public void SelectAll() { active.SelectAll(); }
@@ -365,7 +366,7 @@ namespace TXTextControl
 			fontFallbacks.Clear();
 			RtfText.AddFont("Arial", fontFallbacks);
 			RtfText.ReadFontNames(rtf, fontFallbacks);
-			Quietly(() => { ClearParts(); body.Rtf = rtf; body.Select(0, 0); });
+			Quietly(() => { ClearParts(); LoadParts(ReadTables(rtf)); PlaceTables(); body.Select(0, 0); });
 			body.ClearUndo();
 			ShowStatus();
 		}
@@ -385,8 +386,9 @@ namespace TXTextControl
 			string rtf = RtfText.EscapeBraces(body.Rtf);
 			rtf = RtfText.WriteAlignments(rtf, Alignments());
 			rtf = RtfText.DropLastPar(rtf);
+			rtf = WriteTables(rtf);
 			rtf = RtfText.WriteFontNames(rtf, fontFallbacks);
-			return RtfText.WritePage(rtf, size, pageMargins);
+			return WriteParts(RtfText.WritePage(rtf, size, pageMargins));
 		}
 
 		/// <summary>
@@ -437,6 +439,7 @@ namespace TXTextControl
 			TextFields.Clear();
 			Tables.Clear();
 			HeadersAndFooters.Clear();
+			Images.Clear();
 		}
 
 		/// <summary>
@@ -532,6 +535,7 @@ namespace TXTextControl
 			int width = (pageSize.Width - margins.Left - margins.Right) * 96 / 100;
 			width = Math.Max(50, Math.Min(width, ClientSize.Width - 20));
 			body.SetBounds(Math.Max(10, (ClientSize.Width - width) / 2), 10, width, Math.Max(20, ClientSize.Height - 20));
+			LayoutParts();
 		}
 
 		public void FontDialog()
@@ -561,41 +565,6 @@ namespace TXTextControl
 		public void ListFormatDialog()
 		{
 			using (ListForm f = new ListForm(active)) f.ShowDialog(FindForm());
-		}
-
-		/// <summary>
-		/// Text frame attributes; there are no text frames in the stand-in.
-		/// </summary>
-		public void TextFrameAttributesDialog()
-		{
-		}
-
-		/// <summary>
-		/// Image attributes (the images issue).
-		/// </summary>
-		public void ImageAttributesDialog()
-		{
-		}
-
-		/// <summary>
-		/// Table properties (the tables issue).
-		/// </summary>
-		public void TableFormatDialog()
-		{
-		}
-
-		/// <summary>
-		/// Printing (the printing issue).
-		/// </summary>
-		public void Print(string docName)
-		{
-		}
-
-		/// <summary>
-		/// Print preview (the printing issue).
-		/// </summary>
-		public void PrintPreview(string docName)
-		{
 		}
 	}
 }

@@ -1,0 +1,336 @@
+// Part of the TX Text Control stand-in (own code): lays the document out on pages and draws them,
+// for TextControl.Print and PrintPreview.
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Text.RegularExpressions;
+using System.Windows.Forms;
+
+namespace TXTextControl
+{
+	/// <summary>
+	/// Lays out the main text in the page's text area (page size and margins of the control, in
+	/// 1/100 inch): paragraphs with their alignment, runs of font and colour, words wrapped at
+	/// spaces, tabs every half inch, images at their scaled size. The header and footer of a page
+	/// (the first page's, else the even or odd pages', else the one for all pages) stand in the
+	/// top and bottom margins (HeaderFooterStyles.UseTopBottomMargins) or push the text inwards,
+	/// their page number fields showing the page's number. The layout is in 1/100 inch; text is
+	/// measured in points. A printer page is drawn in points, with fonts sized in world units
+	/// (Mono's printer graphics place text in points whatever the page unit, and draw a font
+	/// sized in points 4/3 too large); a preview page (a bitmap of 1/100 inch pixels) as it is.
+	/// </summary>
+	internal class PagePainter
+	{
+		class Piece
+		{
+			internal float X, Width, Ascent, Descent;
+			internal string Text;
+			internal Font Font;
+			internal Color Color;
+			internal Image Image;
+		}
+
+		class Line
+		{
+			internal readonly List<Piece> Pieces = new List<Piece>();
+			internal float Ascent, Height;
+		}
+
+		const float Gap = 8;
+		const float TabWidth = 50;
+
+		readonly TextControl tx;
+		readonly StringFormat format;
+		readonly Bitmap measureBitmap = new Bitmap(1, 1);
+		readonly RectangleF area;
+		readonly List<Line> body;
+		readonly List<int> pageStarts = new List<int>();
+		readonly Graphics g;
+		readonly Dictionary<Font, Font> worldFonts = new Dictionary<Font, Font>();
+
+		internal PagePainter(TextControl tx)
+		{
+			this.tx = tx;
+			g = Graphics.FromImage(measureBitmap);
+			g.PageUnit = GraphicsUnit.Point;
+			format = (StringFormat)StringFormat.GenericTypographic.Clone();
+			format.FormatFlags |= StringFormatFlags.MeasureTrailingSpaces;
+			PageMargins m = tx.PageMargins;
+			area = new RectangleF(m.Left, m.Top, Math.Max(50, tx.PageSize.Width - m.Left - m.Right), tx.PageSize.Height - m.Top - m.Bottom);
+			body = Layout(tx.BodyBox, null, 1);
+			float used = 0;
+			float top, bottom;
+			Frame(1, out top, out bottom);
+			for (int i = 0; i < body.Count; i++)
+			{
+				if (i == 0 || used + body[i].Height > bottom - top && pageStarts[pageStarts.Count - 1] < i)
+				{
+					pageStarts.Add(i);
+					Frame(pageStarts.Count, out top, out bottom);
+					used = 0;
+				}
+				used += body[i].Height;
+			}
+			if (pageStarts.Count == 0) pageStarts.Add(0);
+		}
+
+		internal int PageCount
+		{
+			get { return pageStarts.Count; }
+		}
+
+		/// <summary>
+		/// Draws a page (1-based); offset is where the graphics' origin lies on the paper.
+		/// </summary>
+		internal void Paint(Graphics target, int page, PointF offset, bool preview)
+		{
+			if (!preview)
+			{
+				target.PageUnit = GraphicsUnit.Point;
+				target.PageScale = 1;
+			}
+			float unit = preview ? 1 : 0.72f;
+			float top, bottom;
+			List<Line> header, footer;
+			float headerTop, footerTop;
+			Frame(page, out top, out bottom, out header, out footer, out headerTop, out footerTop);
+			Draw(target, header, 0, header.Count, headerTop, offset, unit);
+			int end = page < pageStarts.Count ? pageStarts[page] : body.Count;
+			Draw(target, body, pageStarts[page - 1], end, top, offset, unit);
+			Draw(target, footer, 0, footer.Count, footerTop, offset, unit);
+		}
+
+		/// <summary>
+		/// Draws lines from y down (1/100 inch on the paper) on the graphics, whose origin lies
+		/// at offset on the paper and whose unit is point (0.72) or 1/100 inch (1).
+		/// </summary>
+		void Draw(Graphics g, List<Line> lines, int from, int to, float y, PointF offset, float point)
+		{
+			for (int i = from; i < to; i++)
+			{
+				Line line = lines[i];
+				foreach (Piece p in line.Pieces)
+				{
+					float x = (area.Left + p.X - offset.X) * point, top = (y + line.Ascent - p.Ascent - offset.Y) * point;
+					if (p.Image != null)
+					{
+						g.DrawImage(p.Image.Picture, new RectangleF(x, top, p.Width * point, p.Ascent * point));
+					}
+					else
+					{
+						using (Brush brush = new SolidBrush(p.Color)) g.DrawString(p.Text, point == 1 ? p.Font : WorldFont(p.Font), brush, x, top);
+					}
+				}
+				y += line.Height;
+			}
+		}
+
+		/// <summary>
+		/// The width of text in 1/100 inch, measured in points at ten times the size (Mono gives
+		/// whole units).
+		/// </summary>
+		float Measure(string text, Font font)
+		{
+			Font world = WorldFont(font);
+			Font large;
+			if (!worldFonts.TryGetValue(world, out large))
+			{
+				large = new Font(world.FontFamily, world.Size * 10, world.Style, GraphicsUnit.World);
+				worldFonts[world] = large;
+			}
+			return g.MeasureString(text, large, PointF.Empty, format).Width / 7.2f;
+		}
+
+		Font WorldFont(Font font)
+		{
+			Font world;
+			if (!worldFonts.TryGetValue(font, out world))
+			{
+				world = new Font(font.FontFamily, font.SizeInPoints, font.Style, GraphicsUnit.World);
+				worldFonts[font] = world;
+			}
+			return world;
+		}
+
+		void Frame(int page, out float top, out float bottom)
+		{
+			List<Line> header, footer;
+			float headerTop, footerTop;
+			Frame(page, out top, out bottom, out header, out footer, out headerTop, out footerTop);
+		}
+
+		/// <summary>
+		/// Where the text, header and footer of a page go.
+		/// </summary>
+		void Frame(int page, out float top, out float bottom, out List<Line> header, out List<Line> footer, out float headerTop, out float footerTop)
+		{
+			HeaderFooter h = PartFor(HeaderFooterType.Header, page), f = PartFor(HeaderFooterType.Footer, page);
+			header = h == null ? new List<Line>() : Layout(h.Box, h, page);
+			footer = f == null ? new List<Line>() : Layout(f.Box, f, page);
+			float headerHeight = Height(header), footerHeight = Height(footer);
+			float paper = tx.PageSize.Height;
+			top = area.Top;
+			bottom = area.Bottom;
+			if ((tx.HeadersAndFooters.Styles & HeaderFooterStyles.UseTopBottomMargins) != 0)
+			{
+				headerTop = Math.Max(Math.Min(25, top), top - headerHeight - Gap);
+				footerTop = Math.Min(Math.Max(paper - 25, bottom) - footerHeight, bottom + Gap);
+				if (headerHeight > 0) top = Math.Max(top, headerTop + headerHeight + Gap);
+				if (footerHeight > 0) bottom = Math.Min(bottom, footerTop - Gap);
+			}
+			else
+			{
+				headerTop = top;
+				footerTop = bottom - footerHeight;
+				if (headerHeight > 0) top += headerHeight + Gap;
+				if (footerHeight > 0) bottom -= footerHeight + Gap;
+			}
+		}
+
+		HeaderFooter PartFor(HeaderFooterType part, int page)
+		{
+			HeaderFooterCollection parts = tx.HeadersAndFooters;
+			HeaderFooter h = page == 1 ? parts.GetItem(part | HeaderFooterType.FirstPage) : null;
+			if (h == null) h = parts.GetItem(part | (page % 2 == 0 ? HeaderFooterType.EvenPage : HeaderFooterType.OddPage));
+			return h ?? parts.GetItem(part | HeaderFooterType.AllPages);
+		}
+
+		static float Height(List<Line> lines)
+		{
+			float height = 0;
+			foreach (Line l in lines) height += l.Height;
+			return height;
+		}
+
+		/// <summary>
+		/// The lines of a text box; page number fields of the header or footer part show page.
+		/// </summary>
+		List<Line> Layout(RichTextBox box, HeaderFooter part, int page)
+		{
+			Dictionary<int, PageNumberField> fields = new Dictionary<int, PageNumberField>();
+			if (part != null)
+			{
+				foreach (PageNumberField f in part.PageNumberFields.Items) fields[f.Anchor.Start] = f;
+			}
+			Dictionary<int, Image> images = new Dictionary<int, Image>();
+			foreach (Image image in tx.Images.In(box)) images[image.Anchor.Start] = image;
+			List<Line> lines = new List<Line>();
+			string text = box.Text;
+			int selStart = box.SelectionStart, selLength = box.SelectionLength;
+			tx.WithoutStatus(() =>
+			{
+				int at = 0;
+				foreach (string paragraph in text.Split('\n'))
+				{
+					box.Select(at, 0);
+					System.Windows.Forms.HorizontalAlignment alignment = box.SelectionAlignment;
+					Font first = box.SelectionFont ?? box.Font;
+					List<Piece> runs = new List<Piece>();
+					for (int i = at; i < at + paragraph.Length; i++)
+					{
+						box.Select(i, 1);
+						Font font = box.SelectionFont ?? box.Font;
+						Color color = box.SelectionColor;
+						PageNumberField field;
+						Image image;
+						if (fields.TryGetValue(i, out field))
+						{
+							runs.Add(new Piece { Text = field.TextOn(page), Font = font, Color = color });
+							i += field.Anchor.Length - 1;
+						}
+						else if (images.TryGetValue(i, out image))
+						{
+							SizeF size = image.ShownSize;
+							runs.Add(new Piece { Image = image, Width = size.Width, Ascent = size.Height });
+						}
+						else if (text[i] != ImageCollection.Placeholder)
+						{
+							Piece last = runs.Count > 0 ? runs[runs.Count - 1] : null;
+							if (last != null && last.Text != null && last.Font.Equals(font) && last.Color == color) last.Text += text[i];
+							else runs.Add(new Piece { Text = text[i].ToString(), Font = font, Color = color });
+						}
+					}
+					Wrap(runs, first, alignment, lines);
+					at += paragraph.Length + 1;
+				}
+			});
+			box.Select(selStart, selLength);
+			return lines;
+		}
+
+		/// <summary>
+		/// Breaks a paragraph's runs into lines of the text area's width.
+		/// </summary>
+		void Wrap(List<Piece> runs, Font first, System.Windows.Forms.HorizontalAlignment alignment, List<Line> lines)
+		{
+			Line line = new Line();
+			float x = 0, filled = 0;
+			foreach (Piece run in runs)
+			{
+				if (run.Image != null)
+				{
+					if (x + run.Width > area.Width && line.Pieces.Count > 0)
+					{
+						Finish(line, filled, alignment, first, lines);
+						line = new Line();
+						x = 0;
+					}
+					run.X = x;
+					line.Pieces.Add(run);
+					x += run.Width;
+					filled = x;
+					continue;
+				}
+				foreach (Match word in Regex.Matches(run.Text, @"\t|[^ \t]+ *| +"))
+				{
+					if (word.Value == "\t")
+					{
+						x = (float)Math.Floor(x / TabWidth + 1) * TabWidth;
+						continue;
+					}
+					float width = Measure(word.Value, run.Font);
+					float fit = Measure(word.Value.TrimEnd(' '), run.Font);
+					if (x + fit > area.Width && line.Pieces.Count > 0)
+					{
+						Finish(line, filled, alignment, first, lines);
+						line = new Line();
+						x = 0;
+						if (word.Value.Trim() == "") continue;
+					}
+					line.Pieces.Add(new Piece { X = x, Width = width, Text = word.Value, Font = run.Font, Color = run.Color });
+					filled = x + fit;
+					x += width;
+				}
+			}
+			Finish(line, filled, alignment, first, lines);
+		}
+
+		/// <summary>
+		/// Sets a line's height from its pieces (a common baseline) and aligns it.
+		/// </summary>
+		void Finish(Line line, float width, System.Windows.Forms.HorizontalAlignment alignment, Font first, List<Line> lines)
+		{
+			float descent = 0;
+			if (line.Pieces.Count == 0) line.Pieces.Add(new Piece { Text = "", Font = first, Color = Color.Black });
+			foreach (Piece p in line.Pieces)
+			{
+				if (p.Image == null)
+				{
+					float height = p.Font.GetHeight(100);
+					FontFamily family = p.Font.FontFamily;
+					p.Ascent = height * family.GetCellAscent(p.Font.Style) / family.GetLineSpacing(p.Font.Style);
+					p.Descent = height - p.Ascent;
+				}
+				line.Ascent = Math.Max(line.Ascent, p.Ascent);
+				descent = Math.Max(descent, p.Descent);
+			}
+			line.Height = line.Ascent + descent;
+			float shift = alignment == System.Windows.Forms.HorizontalAlignment.Center ? (area.Width - width) / 2 : alignment == System.Windows.Forms.HorizontalAlignment.Right ? area.Width - width : 0;
+			if (shift > 0)
+			{
+				foreach (Piece p in line.Pieces) p.X += shift;
+			}
+			lines.Add(line);
+		}
+	}
+}

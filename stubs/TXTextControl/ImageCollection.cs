@@ -6,13 +6,13 @@ using System.Windows.Forms;
 namespace TXTextControl
 {
 	/// <summary>
-	/// The images of the text. An image stands in its text part as one placeholder character
-	/// (U+FFFC); Mono's RichTextBox cannot show pictures, so the screen shows that character,
-	/// while printing, the print preview and RTF files have the picture.
+	/// The images of the text. An image stands in its text part as one placeholder character,
+	/// a square with a dot (U+25A3): Mono's RichTextBox cannot show pictures, so the screen
+	/// shows that character, while printing, the print preview and RTF files have the picture.
 	/// </summary>
 	public class ImageCollection
 	{
-		internal const char Placeholder = '\uFFFC';
+		internal const char Placeholder = '\u25A3';
 
 		readonly TextControl owner;
 		readonly List<Image> images = new List<Image>();

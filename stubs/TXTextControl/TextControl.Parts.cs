@@ -330,7 +330,7 @@ namespace TXTextControl
 					if (image != null)
 					{
 						images.Add(image);
-						sb.Append(@"\u65532?");
+						sb.Append(@"\u9635?");
 					}
 				}
 				else if (word == "shppict")
@@ -424,7 +424,7 @@ namespace TXTextControl
 		{
 			List<Image> images = Images.In(body);
 			int k = 0;
-			rtf = Regex.Replace(rtf, @"\\'[fF][fF][fF][cC]|\\u-4\??|\\u65532\??", m => k < images.Count ? Picture(images[k++]) : "");
+			rtf = Regex.Replace(rtf, @"\\'25[aA]3|\\u9635\??", m => k < images.Count ? Picture(images[k++]) : "");
 			if (HeadersAndFooters.Count == 0) return rtf;
 			StringBuilder sb = new StringBuilder();
 			bool first = false, facing = false;

@@ -121,7 +121,7 @@ namespace NordeLio.Tests
 				string rtf = File.ReadAllText(result);
 				// 20 x 10 pixels at 96 dpi are 300 x 150 twips; 40 mm wide (20 mm high) is 755 %.
 				Assert.Contains(@"{\pict\pngblip\picw20\pich10\picwgoal300\pichgoal150\picscalex755\picscaley755", rtf);
-				Assert.Equal("Logo: \uFFFC.", d.BodyText.TrimEnd('\n'));
+				Assert.Equal("Logo: \u25A3.", d.BodyText.TrimEnd('\n'));
 			}
 		}
 
@@ -139,7 +139,7 @@ namespace NordeLio.Tests
 					f.Controls.OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = png;
 					Button(f, "Open").PerformClick();
 				}, () => d.Menu("imageToolStripMenuItem_Click"));
-				Assert.Equal("A\uFFFC", d.BodyText);
+				Assert.Equal("A\u25A3", d.BodyText);
 				d.Menu("formatToolStripMenuItem_DropDownOpening");
 				Assert.True(d.Get<ToolStripMenuItem>("imageToolStripMenuItem1").Enabled);
 				d.WithDialog("ImageAttributesForm", f =>
@@ -154,7 +154,7 @@ namespace NordeLio.Tests
 				Assert.Contains(@"\picwgoal600\pichgoal450\picscalex50\picscaley50", File.ReadAllText(path));
 				d.Menu("newToolStripMenuItem_Click");
 				d.Call("FileOpen", path);
-				Assert.Equal("A\uFFFC", d.BodyText);
+				Assert.Equal("A\u25A3", d.BodyText);
 				d.Text.Selection.Start = 2;
 				Assert.Equal(50, d.Text.Images.GetItem().HorizontalScaling);
 			}

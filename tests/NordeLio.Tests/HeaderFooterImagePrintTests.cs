@@ -126,7 +126,7 @@ namespace NordeLio.Tests
 		}
 
 		[Fact]
-		public void InsertImageAskesForTheFileAndFormatImageScalesIt()
+		public void InsertImageAsksForTheFileAndFormatImageScalesIt()
 		{
 			using (FormDriver d = new FormDriver())
 			{

@@ -19,13 +19,16 @@ namespace TXTextControl
 		/// </summary>
 		public TableCell GetItem()
 		{
-			return null;
+			if (!table.HasCaret) return null;
+			int row, column, offset;
+			table.Caret(out row, out column, out offset);
+			return new TableCell(table.Rows.rows[row], column);
 		}
 
 		public TableCell GetItem(int row, int column)
 		{
 			TableRow r = table.Rows.GetItem(row);
-			return r != null && column >= 1 && column <= r.cells.Count ? r.cells[column - 1] : null;
+			return r != null && column >= 1 && column <= table.Widths.Count ? new TableCell(r, column - 1) : null;
 		}
 	}
 }

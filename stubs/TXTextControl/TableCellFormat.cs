@@ -9,5 +9,10 @@ namespace TXTextControl
 	{
 		public int TopTextDistance { get; set; }
 		public int BottomTextDistance { get; set; }
+
+		internal TableCellFormat Copy()
+		{
+			return new TableCellFormat { TopTextDistance = TopTextDistance, BottomTextDistance = BottomTextDistance };
+		}
 	}
 }

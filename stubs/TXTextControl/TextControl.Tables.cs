@@ -110,10 +110,14 @@ namespace TXTextControl
 			List<int> cellTabs = new List<int>();
 			int padTop = 0, padBottom = 0;
 			bool textSinceRow = true;
+			// Groups are counted to pass tables in headers and footers over (the main text's only).
+			int depth = 0, partDepth = -1;
 			int i = 0;
 			while (i < rtf.Length)
 			{
 				char c = rtf[i];
+				if (c == '{') depth++;
+				if (c == '}' && depth-- == partDepth) partDepth = -1;
 				if (c != '\\')
 				{
 					if (row == null && c != '{' && c != '}' && c != '\r' && c != '\n') textSinceRow = true;
@@ -140,6 +144,12 @@ namespace TXTextControl
 				if (j < rtf.Length && rtf[j] == ' ') j++;
 				string token = rtf.Substring(i, j - i);
 				i = j;
+				if (partDepth < 0 && Array.IndexOf(PartWords, word) >= 0) partDepth = depth;
+				if (partDepth >= 0)
+				{
+					sb.Append(token);
+					continue;
+				}
 				if (word == "trowd" || (word == "intbl" && row == null))
 				{
 					if (row == null)

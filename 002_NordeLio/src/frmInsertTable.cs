@@ -23,7 +23,7 @@ namespace NordeLio
                 rows = Int32.Parse(this.textBoxRows.Text);
                 columns = Int32.Parse(this.textBoxColumns.Text);
                 tx.Tables.Add(rows, columns);
-                this.Visible=false;
+                this.Close();
             }
             catch(Exception ex)
             {

@@ -108,9 +108,9 @@ namespace TXTextControl
 		}
 
 		/// <summary>
-		/// Index of every \par control word (not \pard, not an escaped backslash) after the first \pard.
+		/// Index of every \par control word (not \pard, not escaped) after the first \pard.
 		/// </summary>
-		static List<int> Pars(string rtf)
+		internal static List<int> Pars(string rtf)
 		{
 			List<int> pars = new List<int>();
 			int i = rtf.IndexOf(@"\pard", StringComparison.Ordinal);
@@ -118,7 +118,7 @@ namespace TXTextControl
 			for (i += 5; i < rtf.Length; i++)
 			{
 				if (rtf[i] != '\\') continue;
-				if (i + 1 < rtf.Length && (rtf[i + 1] == '\\' || rtf[i + 1] == '{' || rtf[i + 1] == '}'))
+				if (i + 1 < rtf.Length && !char.IsLetter(rtf[i + 1]))
 				{
 					i++;
 					continue;

@@ -247,7 +247,7 @@ namespace TXTextControl
 		{
 			if (Tables.Count == 0) return rtf;
 			string text = body.Text;
-			List<int> pars = Pars(rtf);
+			List<int> pars = RtfText.Pars(rtf);
 			int lineCount = text.Split('\n').Length;
 			if (pars.Count < lineCount - 1) return rtf;
 			int firstPard = rtf.IndexOf(@"\pard", StringComparison.Ordinal);
@@ -332,27 +332,6 @@ namespace TXTextControl
 			}
 			for (; cells < t.Widths.Count; cells++) sb.Append(@"\cell ");
 			return sb.Append(@"\cell\row").ToString();
-		}
-
-		/// <summary>
-		/// Index of every \par control word (not \pard, not escaped) after the first \pard.
-		/// </summary>
-		static List<int> Pars(string rtf)
-		{
-			List<int> pars = new List<int>();
-			int i = rtf.IndexOf(@"\pard", StringComparison.Ordinal);
-			if (i < 0) return pars;
-			for (i += 5; i < rtf.Length; i++)
-			{
-				if (rtf[i] != '\\') continue;
-				if (i + 1 < rtf.Length && !char.IsLetter(rtf[i + 1]))
-				{
-					i++;
-					continue;
-				}
-				if (string.CompareOrdinal(rtf, i, @"\par", 0, 4) == 0 && (i + 4 >= rtf.Length || !char.IsLetter(rtf[i + 4]))) pars.Add(i);
-			}
-			return pars;
 		}
 
 		/// <summary>

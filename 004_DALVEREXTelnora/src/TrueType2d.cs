@@ -39,6 +39,16 @@ namespace DALVEREX.Telnora
                 advance = g.MeasureString(text, pixelFont, PointF.Empty, format).Width;
             }
 
+            // GDI+ has y pointing down from the top of the line, with the baseline at the ascent;
+            // libgdiplus may place it elsewhere, so it is taken from the foot of a flat-based glyph.
+            double baseline = height;
+            using (GraphicsPath probe = new GraphicsPath())
+            {
+                probe.AddString("H", family, (int)style, EmSize, PointF.Empty, format);
+                if (probe.PointCount > 0)
+                    baseline = probe.GetBounds().Bottom;
+            }
+
             Region2d region = new Region2d();
             using (GraphicsPath path = new GraphicsPath())
             {
@@ -51,9 +61,7 @@ namespace DALVEREX.Telnora
                     Poly2d poly = null;
                     for (int i = 0; i < pts.Length; i++)
                     {
-                        // GDI+ has y pointing down from the top of the line; the baseline lies
-                        // at the ascent.
-                        Point2d p = new Point2d(pts[i].X, height - pts[i].Y);
+                        Point2d p = new Point2d(pts[i].X, baseline - pts[i].Y);
                         if ((types[i] & (byte)PathPointType.PathTypeMask) == (byte)PathPointType.Start)
                         {
                             AddOutline(region, poly);

@@ -681,7 +681,7 @@ namespace Telnora.Tests
         [Fact]
         public void TrueTypeOutlines()
         {
-            using (Font f = new Font(FontFamily.GenericSansSerif, 75f))
+            using (Font f = new Font("Arial", 75f))
             {
                 List<Region2d> res = TrueType2d.DecodeString(f, "Ho", 0.02, out double advance, out double height);
                 Assert.Single(res);

@@ -1924,7 +1924,7 @@ namespace DORROTRA.ILISP
 			L.GetSymbolArg(ref args, ref symbol);
 			L.GetArg(ref args, ref arg);//already evaled
 			L[symbol.Name] = arg;
-			if (L.TryGetSymbolArg(ref args, ref symbol))
+			while (L.TryGetSymbolArg(ref args, ref symbol))
 			{
 				L.GetArg(ref args, ref arg);//already evaled
 				L[symbol.Name] = arg;
@@ -1933,7 +1933,7 @@ namespace DORROTRA.ILISP
 		}
 
 		/// <summary>
-		/// Symbols are taken unevaluated. At most two symbol/value pairs are handled, and the last
+		/// Symbols are taken unevaluated. Every symbol/value pair is handled, and the last
 		/// assigned value is returned.
 		/// </summary>
 		internal static object DefunSetq(LispEngine L, Cons args)
@@ -1943,7 +1943,7 @@ namespace DORROTRA.ILISP
 			L.GetSymbolArg(ref args, ref symbol, false);
 			L.GetArg(ref args, ref arg);//already evaled
 			L[symbol.Name] = arg;
-			if (L.TryGetSymbolArg(ref args, ref symbol, false))
+			while (L.TryGetSymbolArg(ref args, ref symbol, false))
 			{
 				L.GetArg(ref args, ref arg);//already evaled
 				L[symbol.Name] = arg;

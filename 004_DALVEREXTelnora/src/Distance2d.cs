@@ -16,11 +16,15 @@ namespace DALVEREX.Telnora
             Line2d nl = new Line2d(c.Center, p);
             Side s1 = nl.Side(l.Start);
             Side s2 = nl.Side(l.End);
-            double cr = c.Radius * c.Radius;
+            double cr = c.Radius;
+            // Without a crossing both ends are outside the circle, or both inside.
+            bool outside = c.Center.Distance(l.Start) > cr;
             // The segment ends lie on opposite sides of the perpendicular from the center, so the
             // foot falls inside the segment. The gap is then the perpendicular length minus the
             // radius.
-            if (s1 != s2 && c.Center.Distance(l.Start) > cr && c.Center.Distance(l.End) > cr) return nl.Length - c.Radius;
+            if (outside && s1 != s2) return nl.Length - c.Radius;
+            // Otherwise the end nearer to the center is the closest point of the segment.
+            else if (outside) return Math.Min(c.Center.Distance(l.Start), c.Center.Distance(l.End)) - c.Radius;
             else return Math.Min(c.Radius - c.Center.Distance(l.Start), c.Radius - c.Center.Distance(l.End));
         }
 

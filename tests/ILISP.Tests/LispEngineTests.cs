@@ -24,6 +24,9 @@ namespace ILISP.Tests
             Assert.Equal("\"ell42\"", Show(L.DoString("(strcat (substr \"hello\" 2 3) (itoa 42))")));
             Assert.Equal(12.5, L.DoString("(atof \"12.5\")"));
             Assert.Equal(17, L.DoString("(atoi \"17\")"));
+            Assert.Equal("(1 2 3)", Show(L.DoString("(setq a 1 b 2 c 3) (list a b c)")));
+            Assert.Equal("(4 5 6)", Show(L.DoString("(set 'a 4 'b 5 'c 6) (list a b c)")));
+            Assert.Equal("Too few arguments", Assert.Throws<Exception>(() => L.DoString("(setq a 1 b)")).Message);
         }
 
         [Fact]

@@ -553,6 +553,10 @@ namespace Telnora.Tests
             Assert.Equal(1.0, Distance2d.ArcSegment(half, new Line2d(-3, 2, 3, 2)), 12);
             Arc2d far = new Arc2d(new Point2d(5, 0), new Point2d(3, 0), 1.0);      // circle about (4,0)
             Assert.Equal(2.0, Distance2d.ArcArc(half, far), 12);
+            Circle2d c3 = new Circle2d(0, 0, 3);
+            Assert.Equal(1.0, Distance2d.CircleSegment(c3, new Line2d(4, -1, 4, 1)), 12);
+            Assert.Equal(2.0, Distance2d.CircleSegment(c3, new Line2d(5, 0, 7, 0)), 12);
+            Assert.Equal(1.0, Distance2d.CircleSegment(c3, new Line2d(0, 0, 2, 0)), 12);     // inside
             Assert.Equal(1.0, Distance2d.PolyPoly(Shapes.Rect(0, 0, 1, 1), Shapes.Rect(2, 0, 3, 1)), 12);
             Line2d l = ClosestPoints2d.ArcArc(half, far);
             Assert.Equal(2.0, l.Length, 12);

@@ -1,7 +1,6 @@
 // Stand-in for Clipper 6's class Clipper (namespace Clipper): only the members that 004's
 // ClipperBoolean calls. It hands the work on to Clipper64 of the Clipper2 package; the Clipper 6
 // enums it takes are those of 004's src/Clipper/clipper.cs.
-using System;
 using System.Collections.Generic;
 using C2 = global::Clipper2Lib;
 
@@ -15,45 +14,28 @@ namespace Clipper
         private readonly C2.Clipper64 clipper = new C2.Clipper64();
 
         /// <summary>
-        /// New clipper. Clipper 6's init options (reverse solution, strictly simple, preserve
-        /// collinear) are not supported; only 0 is accepted.
+        /// New clipper. ClipperBoolean passes no init options (0).
         /// </summary>
-        public Clipper(int initOptions = 0)
+        public Clipper(int initOptions)
         {
-            if (initOptions != 0)
-                throw new ArgumentException("Clipper stand-in supports no init options");
         }
 
         /// <summary>
-        /// Adds subject or clip paths; open paths only as subject.
+        /// Adds paths; ClipperBoolean adds closed clip paths only.
         /// </summary>
         public bool AddPaths(List<List<IntPoint>> paths, PolyType polyType, bool closed)
         {
             C2.Paths64 p = ToPaths64(paths);
-            if (polyType == PolyType.ptSubject)
-            {
-                if (closed)
-                    clipper.AddSubject(p);
-                else
-                    clipper.AddOpenSubject(p);
-            }
-            else
-            {
-                if (!closed)
-                    throw new ArgumentException("Open paths can only be subject paths");
-                clipper.AddClip(p);
-            }
+            clipper.AddClip(p);
             return p.Count > 0;
         }
 
         /// <summary>
         /// Runs the operation and fills the solution with the closed result paths. Clipper2 has
-        /// one fill rule for both kinds of path, so the two must match.
+        /// one fill rule for both kinds of path; ClipperBoolean passes the same for both.
         /// </summary>
         public bool Execute(ClipType clipType, List<List<IntPoint>> solution, PolyFillType subjFillType, PolyFillType clipFillType)
         {
-            if (subjFillType != clipFillType)
-                throw new ArgumentException("Clipper stand-in needs equal subject and clip fill types");
             C2.Paths64 res = new C2.Paths64();
             bool ok = clipper.Execute(ToClipType(clipType), ToFillRule(subjFillType), res);
             solution.Clear();

@@ -1,5 +1,9 @@
 using System;
+using System.IO;
 using DALVEREX.Telnora;
+using OpenTK;
+using OpenTK.Graphics.OpenGL;
+using OpenTK.Input;
 using Xunit;
 
 namespace Beveled.Tests
@@ -28,8 +32,37 @@ namespace Beveled.Tests
             Assert.Equal(4, part.Ribbons[1].Connections.Count);
         }
 
+        /// <summary>
+        /// The real window (needs a display: xvfb-run) gets left clicks, after its first frame, at the
+        /// pixels where GL drew the given points; then it closes.
+        /// </summary>
+        class Clicks : BeveledWindow
+        {
+            private Point3d[] points;
+
+            public Clicks(BevelPart part, params Point3d[] points) : base(part)
+            {
+                this.points = points;
+            }
+
+            protected override void OnRenderFrame(FrameEventArgs e)
+            {
+                base.OnRenderFrame(e);
+                Matrix4d projection, view;
+                GL.GetDouble(GetPName.ProjectionMatrix, out projection);
+                GL.GetDouble(GetPName.ModelviewMatrix, out view);
+                foreach (Point3d p in points)
+                {
+                    OpenTK.Vector3d ndc = OpenTK.Vector3d.TransformPerspective(new OpenTK.Vector3d(p.x, p.y, p.z), view * projection);
+                    OnMouseDown(new MouseButtonEventArgs((int)((ndc.X + 1) / 2 * ClientSize.Width),
+                        (int)((1 - ndc.Y) / 2 * ClientSize.Height), MouseButton.Left, true));
+                }
+                Exit();
+            }
+        }
+
         [Fact]
-        public void DeleteCrossRemovesConnectionFromList()
+        public void WindowClicksDeleteAndAddConnectionsAndWriteListAtClose()
         {
             var crosses = part.ComputeDeletePoints();
             Assert.Equal(12, crosses.Count);
@@ -37,11 +70,22 @@ namespace Beveled.Tests
             Assert.Equal(0, crosses[0].First.x, 6);
             Assert.Equal(0, crosses[0].First.y, 6);
             Assert.Equal(0.55, crosses[0].First.z, 6);
+            // The bottom outline's first point, (10, 0) in plan, snaps to the top's first, (10, 5).
+            Point3d snap = part.ComputeMagnetoPoints()[0].First;
 
-            part.DeleteConnection(crosses[0].Second);
-            string[] lines = part.GetConnectionListString().Split(new[] { "\r\n" }, StringSplitOptions.None);
+            StringWriter output = new StringWriter();
+            TextWriter stdout = Console.Out;
+            Console.SetOut(output);
+            using (Clicks window = new Clicks(part, crosses[0].First, snap))
+                window.Run(30.0);
+            Console.SetOut(stdout);
+
+            string[] lines = output.ToString().Split(new[] { "\r\n" }, StringSplitOptions.None);
             Assert.Equal(3, lines.Length);
-            Assert.Equal(14, lines[0].Trim().Split(' ').Length);
+            Assert.Equal(16, lines[0].Trim().Split(' ').Length);
+            // The first connection (40 / 271.42 on top) is gone, the added one (0, 0) comes last.
+            Assert.StartsWith("0.3092", lines[0]);
+            Assert.EndsWith(" 0 0 ", lines[0]);
             Assert.Equal("0 0 0.25 0.25 0.5 0.5 0.75 0.75 ", lines[1]);
             Assert.Equal("", lines[2]);
         }

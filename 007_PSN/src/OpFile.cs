@@ -323,8 +323,8 @@ namespace PSN
                 used = 4;
             }
             TFile source = ps.ReadFile(-used);
-            if (count < 0 || eod.Length == 0)
-                throw new Stop(PostScriptError.rangecheck, "filter => SubFileDecode needs a count of 0 or more and a marker string");
+            if (count < 0)
+                throw new Stop(PostScriptError.rangecheck, "filter => SubFileDecode needs a count of 0 or more");
             ps.PopOp(used);
             ps.PushOp(new SharedFile(new SubFileDecoder(source, eod.CVSString().ToCharArray(), count)));
         }

@@ -118,9 +118,6 @@ namespace PSN.Tests
                       "currentfile 20 string readline\nfirst line\n" +
                       "currentfile read\nZ currentfile 9 string readline\nlast"));
             AssertError("rangecheck", "currentfile 2 string readline\nabc\n");
-            // SubFileDecode reads up to its marker, then the program goes on after it
-            Assert.Equal("(abc~) false 1",
-                Stack("currentfile 0 (~) /SubFileDecode filter 9 string readstring\nabc~ 1"));
 
             string data = System.IO.Path.GetTempFileName();
             File.WriteAllText(data, "hello");
@@ -133,6 +130,21 @@ namespace PSN.Tests
             AssertError("undefinedfilename", "(/no/such/file) (r) file");
             File.Delete(data);
             File.Delete(run);
+        }
+
+        [Fact]
+        public void SubFileDecodeEndsTheDataBeforeItsMarker()
+        {
+            // the marker is read but is no data, reads after it find the end, the program goes on after it
+            Assert.Equal("(abc) false false 1",
+                Stack("currentfile 0 (~) /SubFileDecode filter dup 9 string readstring\nabc~ 3 -1 roll read 1"));
+            Assert.Equal("(aa END bb ) false 1",
+                Stack("currentfile 1 (END) /SubFileDecode filter 20 string readstring\naa END bb END 1"));
+            // an empty marker: the count is a number of bytes
+            Assert.Equal("(abc) false 1", Stack("currentfile 3 () /SubFileDecode filter 9 string readstring\nabc 1"));
+            Assert.Equal("3 4", Stack("currentfile 0 (%%EndData) /SubFileDecode filter cvx exec\n1 2 add\n%%EndData\n4"));
+            // a marker that begins inside a partial match
+            Assert.Equal("(xa) false 1", Stack("currentfile 0 (ab) /SubFileDecode filter 9 string readstring\nxaab 1"));
         }
 
         [Fact]

@@ -208,7 +208,7 @@ namespace PSN
 
         /// <summary>
         /// Operand "status" : file status bool (open or not); filename status pages bytes
-        /// referenced created true, or false when there is no such file.
+        /// referenced created true (times in seconds since 1970), or false when there is no such file.
         /// </summary>
         public static void status(
             ExecutionContext ps)
@@ -226,8 +226,8 @@ namespace PSN
                 FileInfo fi = new FileInfo(name);
                 ps.PushOp(new TInt((int)((fi.Length + 1023) / 1024)));
                 ps.PushOp(new TInt((int)fi.Length));
-                ps.PushOp(new TInt((int)(fi.LastAccessTimeUtc.Ticks / TimeSpan.TicksPerSecond)));
-                ps.PushOp(new TInt((int)(fi.LastWriteTimeUtc.Ticks / TimeSpan.TicksPerSecond)));
+                ps.PushOp(new TInt((int)new DateTimeOffset(fi.LastAccessTimeUtc).ToUnixTimeSeconds()));
+                ps.PushOp(new TInt((int)new DateTimeOffset(fi.LastWriteTimeUtc).ToUnixTimeSeconds()));
                 ps.PushOp(new TBool(true));
                 return;
             }

@@ -121,10 +121,12 @@ namespace PSN.Tests
 
             string data = System.IO.Path.GetTempFileName();
             File.WriteAllText(data, "hello");
+            File.SetLastWriteTimeUtc(data, new DateTime(2020, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+            File.SetLastAccessTimeUtc(data, new DateTime(2021, 1, 1, 0, 0, 0, DateTimeKind.Utc));
             string run = System.IO.Path.GetTempFileName();
             File.WriteAllText(run, "/fromrun 42 def\n%%EOF\n/notrun 1 def\n");
-            Assert.Equal("(hel) true 3 3 (llo) false -1 true false 42 false",
-                Stack("(" + data + ") (r) file dup 3 string readstring 2 index fileposition 3 index dup 2 setfileposition " +
+            Assert.Equal("1 5 1609459200 1577836800 true (hel) true 3 3 (llo) false -1 true false 42 false",
+                Stack("(" + data + ") status (" + data + ") (r) file dup 3 string readstring 2 index fileposition 3 index dup 2 setfileposition " +
                       "bytesavailable 4 index 9 string readstring 6 index bytesavailable 7 index status " +
                       "8 index closefile 8 index status 10 -1 roll pop (" + run + ") run fromrun /notrun where"));
             AssertError("undefinedfilename", "(/no/such/file) (r) file");

@@ -132,6 +132,16 @@ namespace PSN
                 arraypackingmode = value;
             }
         }
+        /// <summary>
+        /// The resource table: one dictionary per category, the resources of the category Category
+        /// </summary>
+        internal TDict Categories
+        {
+            get
+            {
+                return resources;
+            }
+        }
         private TDict resources;
         private bool globalmode;
         private bool arraypackingmode;

@@ -24,12 +24,19 @@ namespace PSN
 
         /// <summary>
         /// The dictionary of a category. A standard category is made on first use; any other name
-        /// that was never defined as a category is undefined.
+        /// that was never defined as a category is undefined. The category Category is the table
+        /// of all categories, the standard ones made, that ExecutionContext keeps.
         /// </summary>
         private static TDict Category(
             ExecutionContext ps, TName category)
         {
             TName cat = new TName("Category", true);
+            if (category.NameString == "Category")
+            {
+                foreach (string c in standardcategories)
+                    Category(ps, new TName(c, true));
+                return ps.Categories;
+            }
             try
             {
                 return TDict.Cast(ps.FindResource(cat, category));
@@ -39,7 +46,7 @@ namespace PSN
                 if (Array.IndexOf(standardcategories, category.NameString) < 0)
                     throw new Stop(PostScriptError.undefined, "resource category " + category.NameString + " is not defined");
             }
-            TDict d = new TDict(ps.LocalMemory, 10);
+            TDict d = IsFont(category) ? ps.FontDirectory : new TDict(ps.LocalMemory, 10);
             if (category.NameString == "Encoding")
             {
                 foreach (string enc in new string[] { "StandardEncoding", "ISOLatin1Encoding" })

@@ -216,6 +216,11 @@ namespace PSN.Tests
                       "/MyProc /ProcSet resourcestatus /StandardEncoding findencoding 65 get " +
                       "/MyProc /ProcSet undefineresource /MyProc /ProcSet resourcestatus " +
                       "/F1 << /FontType 1 >> /Font defineresource pop /F1 findfont /FontType get"));
+            // the category Category holds the categories, the standard ones and those the program defines
+            Assert.Equal("dicttype 0 0 true 7 1 0 true false",
+                Stack("/Generic /Category findresource type /Font /Category resourcestatus " +
+                      "/MyCat 10 dict /Category defineresource pop /x 7 /MyCat defineresource pop /x /MyCat findresource " +
+                      "/MyCat /Category resourcestatus /Nope /Category resourcestatus"));
             AssertError("undefinedresource", "/Nope /ProcSet findresource");
             AssertError("undefined", "/x 1 /NoSuchCategory defineresource");
         }

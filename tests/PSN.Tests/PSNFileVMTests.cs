@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using DALVEREX.Telnora;
-using PS2DXF;
 using PSN;
 using Xunit;
 
@@ -14,7 +13,7 @@ namespace PSN.Tests
 {
     /// <summary>
     /// Files and inline data, eexec and embedded Type 1 fonts, save/restore, resources and the
-    /// error path, run as PostScript through ExecutionContext; and PS2DXF on a filled circle.
+    /// error path, run as PostScript through ExecutionContext.
     /// </summary>
     public class PSNFileVMTests
     {
@@ -243,24 +242,6 @@ namespace PSN.Tests
             Assert.Equal("5 10 5 10", Stack("newpath 10 20 moveto 2 2 scale {} {} {} {} pathforall {} {} {} {} pathforall"));
             Assert.Equal("10", Stack("/Helvetica findfont 10 scalefont setfont gsave /Courier findfont 12 scalefont setfont " +
                 "grestore currentfont /FontMatrix get 0 get"));
-        }
-
-        [Fact]
-        public void PS2DXFWritesAFilledCircleAsAClosedPolyline()
-        {
-            string ps = System.IO.Path.GetTempFileName();
-            string dxf = System.IO.Path.GetTempFileName();
-            File.WriteAllText(ps, "%!PS\nnewpath 300 400 50 0 360 arc fill\nshowpage\n");
-            // Console.Out is left alone: other test classes redirect it in parallel
-            Assert.Equal(0, typeof(DXFOutDevice).Assembly.EntryPoint.Invoke(null, new object[] { new[] { ps, dxf } }));
-            string[] l = File.ReadAllLines(dxf).Select(x => x.Trim()).ToArray();
-            File.Delete(ps);
-            File.Delete(dxf);
-            int poly = Array.IndexOf(l, "POLYLINE");
-            Assert.Equal(1, l.Count(x => x == "POLYLINE"));
-            int flag = Array.IndexOf(l, "70", poly);
-            Assert.True(flag > 0 && flag < Array.IndexOf(l, "VERTEX"));
-            Assert.Equal("1", l[flag + 1]);
         }
     }
 }

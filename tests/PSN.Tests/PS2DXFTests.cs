@@ -83,7 +83,13 @@ namespace PSN.Tests
             Assert.Equal(0, RunProgram(out output, SamplePath, dxf));
             Assert.Contains("Done.", output);
             List<Polyline> polys = ReadPolylines(dxf);
+            // -l ("lines only") hands fills on as strokes, and the writer writes both as outlines
+            // without a line weight: the output is the same
+            string dxfl = System.IO.Path.GetTempFileName();
+            Assert.Equal(0, RunProgram(out output, "-l", SamplePath, dxfl));
+            Assert.Equal(File.ReadAllText(dxf), File.ReadAllText(dxfl));
             File.Delete(dxf);
+            File.Delete(dxfl);
 
             // frame, triangle, curve, ellipse, square, then the outlines of "PS2DXF"
             // (P, S, 2, D, X, F: 8 contours)
@@ -106,20 +112,6 @@ namespace PSN.Tests
             // the text sits on its base line at 650 points, starting at 100
             Assert.All(polys.Skip(5).SelectMany(p => p.Vertices), v => Assert.InRange(v[1], 225, 245));
             Assert.InRange(polys.Skip(5).SelectMany(p => p.Vertices).Min(v => v[0]), 35.2, 38);
-        }
-
-        [Fact]
-        public void LinesOnlyOptionStillWritesEveryShape()
-        {
-            string dxf = System.IO.Path.GetTempFileName();
-            string dxfl = System.IO.Path.GetTempFileName();
-            string output;
-            Assert.Equal(0, RunProgram(out output, SamplePath, dxf));
-            Assert.Equal(0, RunProgram(out output, "-l", SamplePath, dxfl));
-            // fills are written as outlines either way
-            Assert.Equal(File.ReadAllText(dxf), File.ReadAllText(dxfl));
-            File.Delete(dxf);
-            File.Delete(dxfl);
         }
 
         [Fact]

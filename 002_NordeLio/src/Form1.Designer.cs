@@ -1269,7 +1269,7 @@ namespace NordeLio
 				int end2 = textControl1.Find(">>", start, FindOptions.MatchCase);
 				if (end2 < 0)
 				{
-					start++;
+					start += 2;
 					continue;
 				}
 				
@@ -1312,7 +1312,7 @@ namespace NordeLio
 				int end2 = textControl1.Find(">>", start, FindOptions.MatchCase);
 				if (end2 < 0)
 				{
-					start++;
+					start += 2;
 					continue;
 				}
 
@@ -1325,7 +1325,7 @@ namespace NordeLio
 				string txt = header.Selection.Text;
 				if (IsImage(txt))
 				{
-					start++;
+					start += 2;
 					continue;
 				}
 				string insert = GetData(txt, row);

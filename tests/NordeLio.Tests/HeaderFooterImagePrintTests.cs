@@ -100,14 +100,16 @@ namespace NordeLio.Tests
 		{
 			using (FormDriver d = new FormDriver())
 			{
-				string result = Report(d, FormDriver.Data, @"{\rtf1\ansi{\fonttbl{\f0 Arial;}}{\header \pard\qc <<Customer.Name>> page <<PAGENR>> of <<PAGES>>\par}\pard Pages: <<PAGES>>\par}");
+				// An image field in a header stays as it is; a << without >> stays as text.
+				string data = FormDriver.Data.Replace("</Report>", "<Logo>.png" + PngBase64(20, 10) + "</Logo></Report>");
+				string result = Report(d, data, @"{\rtf1\ansi{\fonttbl{\f0 Arial;}}{\header \pard\qc <<Logo,40,20>> <<Customer.Name>> page <<PAGENR>> of <<PAGES>>\par}\pard Pages: <<PAGES>>, a << b\par}");
 				string rtf = File.ReadAllText(result);
-				Assert.Contains(@"\qc\fs20\b0\i0\ulnone ACME Ltd. page {\field{\*\fldinst PAGE }{\fldrslt 1}} of 1}", rtf);
-				Assert.Contains("Pages: 1", rtf);
+				Assert.Contains(@"\qc\fs20\b0\i0\ulnone <<Logo,40,20>> ACME Ltd. page {\field{\*\fldinst PAGE }{\fldrslt 1}} of 1}", rtf);
+				Assert.Contains("Pages: 1, a << b", rtf);
 				HeaderFooter header = d.Text.HeadersAndFooters.GetItem(HeaderFooterType.Header);
 				header.Selection.Start = 0;
 				header.Selection.Length = 100;
-				Assert.Equal("ACME Ltd. page 1 of 1", header.Selection.Text);
+				Assert.Equal("<<Logo,40,20>> ACME Ltd. page 1 of 1", header.Selection.Text);
 			}
 		}
 

@@ -96,7 +96,7 @@ namespace TXTextControl
 			if (p > 0 && text[p - 1] != '\n') insert.Append('\n');
 			int start = p + insert.Length;
 			for (int i = 0; i < rows; i++) insert.Append('\t', columns - 1).Append('\n');
-			Edit(() => Replace(p, Box.SelectedText.Length, insert.ToString()));
+			Edit(p, () => Replace(p, Box.SelectedText.Length, insert.ToString()));
 			int width = (owner.PageSize.Width - owner.PageMargins.Left - owner.PageMargins.Right) * 144 / 10;
 			int[] widths = new int[columns];
 			for (int i = 0; i < columns; i++) widths[i] = Math.Max(1, width / columns);
@@ -115,7 +115,7 @@ namespace TXTextControl
 			if (t == null) return false;
 			string text = Box.Text;
 			int[] b = t.Bounds(text);
-			Edit(() => Replace(b[0], Math.Min(b[b.Length - 1], text.Length) - b[0], ""));
+			Edit(b[0], () => Replace(b[0], Math.Min(b[b.Length - 1], text.Length) - b[0], ""));
 			tables.Remove(t);
 			Box.Select(b[0], 0);
 			owner.ShowGridLines();
@@ -145,10 +145,13 @@ namespace TXTextControl
 		}
 
 		/// <summary>
-		/// Runs an edit of the tables' own, unfollowed.
+		/// Runs an edit of the tables' own, unfollowed, at position at; the tables that start
+		/// behind it move with the text.
 		/// </summary>
-		internal void Edit(Action edit)
+		internal void Edit(int at, Action edit)
 		{
+			List<Table> behind = tables.FindAll(t => t.Start > at);
+			int length = Box.Text.Length;
 			editing++;
 			try
 			{
@@ -158,6 +161,7 @@ namespace TXTextControl
 			{
 				editing--;
 				seen = Box.Text;
+				foreach (Table t in behind) t.Start += seen.Length - length;
 			}
 		}
 

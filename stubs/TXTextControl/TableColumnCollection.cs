@@ -40,7 +40,7 @@ namespace TXTextControl
 			int row, column, offset;
 			table.Caret(out row, out column, out offset);
 			int added = position == TableAddPosition.Before ? column : column + 1;
-			table.Tables.Edit(() =>
+			table.Tables.Edit(table.Start, () =>
 			{
 				for (int k = table.Rows.rows.Count - 1; k >= 0; k--)
 				{
@@ -69,7 +69,7 @@ namespace TXTextControl
 			int row, column, offset;
 			table.Caret(out row, out column, out offset);
 			bool last = column == table.Widths.Count - 1;
-			table.Tables.Edit(() =>
+			table.Tables.Edit(table.Start, () =>
 			{
 				for (int k = table.Rows.rows.Count - 1; k >= 0; k--)
 				{

@@ -69,7 +69,7 @@ namespace TXTextControl
 			}
 			for (int i = 0; i < count; i++) insert.Append('\t', table.Widths.Count - 1).Append('\n');
 			int selStart = table.Box.SelectionStart, selLength = table.Box.SelectedText.Length;
-			table.Tables.Edit(() => table.Tables.Replace(at, 0, insert.ToString()));
+			table.Tables.Edit(at, () => table.Tables.Replace(at, 0, insert.ToString()));
 			TableRow model = rows[row];
 			for (int i = 0; i < count; i++) rows.Insert(position == TableAddPosition.Before ? row : row + 1, model.Copy(table));
 			table.Box.Select(selStart >= at ? selStart + insert.Length : selStart, selLength);
@@ -92,7 +92,7 @@ namespace TXTextControl
 			if (last < 0) last = rows.Count - 1;
 			if (first == 0 && last == rows.Count - 1) return table.Tables.Remove();
 			int start = b[first], end = Math.Min(b[last + 1], text.Length);
-			table.Tables.Edit(() => table.Tables.Replace(start, end - start, ""));
+			table.Tables.Edit(start, () => table.Tables.Replace(start, end - start, ""));
 			rows.RemoveRange(first, last - first + 1);
 			table.PutCaret(Math.Min(first, rows.Count - 1), 0, 0);
 			table.Tables.Redraw();

@@ -71,7 +71,7 @@ namespace TXTextControl
 		{
 			List<Table> read = readTables;
 			readTables = new List<Table>();
-			Tables.Edit(() =>
+			Tables.Edit(0, () =>
 			{
 				List<int> marks = new List<int>();
 				string text = body.Text;
@@ -391,7 +391,7 @@ namespace TXTextControl
 			t.Caret(out row, out column, out offset);
 			string text = body.Text;
 			int at = t.Bounds(text)[row];
-			Tables.Edit(() =>
+			Tables.Edit(at, () =>
 			{
 				Tables.Replace(at, 0, "");
 				body.SelectedRtf = copiedRowsRtf;

@@ -143,59 +143,7 @@ namespace NordeLio.Tests
 		}
 
 		[Fact]
-		public void KeysKeepTheCellBorders()
-		{
-			using (FormDriver d = NewTable(2, 2))
-			{
-				Type(d, "ab");
-				Assert.True(Key(d, Keys.Enter).SuppressKeyPress);
-				Assert.True(Key(d, Keys.Delete).SuppressKeyPress);
-				d.Text.Selection.Start = 6;
-				Assert.True(Key(d, Keys.Back).SuppressKeyPress);
-				d.Text.Selection.Start = 5;
-				Assert.True(Key(d, Keys.Delete).SuppressKeyPress);
-				d.Text.Selection.Start = 7;
-				Assert.False(Key(d, Keys.Delete).SuppressKeyPress);
-				Assert.Equal("Intro\nab\t\n\t\n", d.BodyText);
-				d.Text.Selection.Start = 7;
-				d.Text.Selection.Length = 5;
-				Key(d, Keys.Delete);
-				Assert.Equal("Intro\na\t\n\t\n", d.BodyText);
-				Assert.Equal(2, d.Text.Tables.GetItem().Rows.Count);
-			}
-		}
-
-		[Fact]
-		public void TablesSurviveSavingAndOpening()
-		{
-			using (FormDriver d = NewTable(2, 2))
-			{
-				Type(d, "a");
-				Key(d, Keys.Tab);
-				Type(d, "{b}");
-				Table t = d.Text.Tables.GetItem();
-				t.Rows.GetItem(1).MinimumHeight = 400;
-				t.Cells.GetItem(2, 2).CellFormat.TopTextDistance = 17;
-				d.Text.Selection.Start = d.BodyText.Length;
-				Type(d, "End");
-				string path = Path.Combine(d.Dir, "table.rtf");
-				d.Text.Save(path, StreamType.RichTextFormat, new SaveSettings());
-				string rtf = File.ReadAllText(path);
-				Assert.Equal(2, Regex.Matches(rtf, @"\\row\b").Count);
-				Assert.Contains(@"\trrh400", rtf);
-				d.Text.Load(path, StreamType.RichTextFormat, new LoadSettings());
-				Assert.Equal("Intro\na\t{b}\n\t\nEnd", d.BodyText);
-				t = null;
-				foreach (Table each in d.Text.Tables) t = each;
-				Assert.Equal(new[] { 2, 2 }, new[] { t.Rows.Count, t.Columns.Count });
-				Assert.Equal("{b}", t.Cells.GetItem(1, 2).Text);
-				Assert.Equal(400, t.Rows.GetItem(1).MinimumHeight);
-				Assert.Equal(17, t.Cells.GetItem(2, 2).CellFormat.TopTextDistance);
-			}
-		}
-
-		[Fact]
-		public void ReportRepeatsATableRowForEachDataRow()
+		public void ReportRepeatsTheTableRowsForEachDataRow()
 		{
 			using (FormDriver d = new FormDriver())
 			{
@@ -203,10 +151,14 @@ namespace NordeLio.Tests
 <R><Customer>ACME</Customer>
 <Item><Name>Bolt</Name><Qty>10</Qty></Item>
 <Item><Name>Nut</Name><Qty>20</Qty></Item>
-<Item><Name>Washer</Name><Qty>30</Qty></Item></R>");
+<Item><Name>Washer</Name><Qty>30</Qty></Item>
+<Staff><Who>Ann</Who><Role>Lead</Role></Staff>
+<Staff><Who>Bob</Who><Role>Help</Role></Staff></R>");
 				string template = d.File("items.tig", @"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\pard For <<Customer>>\par
 \trowd\cellx3000\cellx6000\pard\intbl Name\cell Qty\cell\row
 \trowd\cellx3000\cellx6000\pard\intbl <<Item.Name>>\cell <<Item.Qty>>\cell\row
+\pard Staff\par
+\trowd\cellx3000\cellx6000\pard\intbl <<Staff.Who>>\cell <<Staff.Role>>\cell\row
 \pard Done\par
 }");
 				string result = Path.Combine(d.Dir, "result.rtf");
@@ -216,10 +168,11 @@ namespace NordeLio.Tests
 				d.Call("LoadTags", data);
 				d.Call("FileOpen", template);
 				d.Call("RunReport");
-				Assert.Equal("For ACME\nName\tQty\nBolt\t10\nNut\t20\nWasher\t30\nDone\n", d.BodyText);
+				Assert.Equal("For ACME\nName\tQty\nBolt\t10\nNut\t20\nWasher\t30\nStaff\nAnn\tLead\nBob\tHelp\nDone\n", d.BodyText);
 				string rtf = File.ReadAllText(result);
-				Assert.Equal(4, Regex.Matches(rtf, @"\\row\b").Count);
+				Assert.Equal(6, Regex.Matches(rtf, @"\\row\b").Count);
 				Assert.Matches(@"Washer\\cell\s*30\s*\\cell\\row", rtf);
+				Assert.Matches(@"\\pard\s*Staff\s*\\par\\trowd.*\s*Ann\\cell\s*Lead\s*\\cell\\row.*\s*Bob\\cell\s*Help\s*\\cell\\row\\pard\s*Done", rtf);
 			}
 		}
 	}

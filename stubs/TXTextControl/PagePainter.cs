@@ -38,6 +38,10 @@ namespace TXTextControl
 
 		const float Gap = 8;
 		const float TabWidth = 50;
+		/// <summary>
+		/// Between a cell's edge and its text (\trgaph108: 108 twips), in 1/100 inch.
+		/// </summary>
+		const float CellGap = 7.5f;
 
 		readonly TextControl tx;
 		readonly StringFormat format;
@@ -214,6 +218,15 @@ namespace TXTextControl
 			}
 			Dictionary<int, Image> images = new Dictionary<int, Image>();
 			foreach (Image image in tx.Images.In(box)) images[image.Anchor.Start] = image;
+			Dictionary<int, TableRow> rows = new Dictionary<int, TableRow>();
+			if (part == null)
+			{
+				foreach (Table t in tx.Tables)
+				{
+					int[] b = t.Bounds(box.Text);
+					for (int k = 0; k < t.Rows.Count; k++) rows[b[k]] = t.Rows.GetItem(k + 1);
+				}
+			}
 			List<Line> lines = new List<Line>();
 			string text = box.Text;
 			int selStart = box.SelectionStart, selLength = box.SelectionLength;
@@ -250,7 +263,9 @@ namespace TXTextControl
 							else runs.Add(new Piece { Text = text[i].ToString(), Font = font, Color = color });
 						}
 					}
-					Wrap(runs, first, alignment, lines);
+					TableRow row;
+					if (rows.TryGetValue(at, out row)) WrapRow(runs, first, row, lines);
+					else Wrap(runs, first, alignment, lines);
 					at += paragraph.Length + 1;
 				}
 			});
@@ -303,6 +318,58 @@ namespace TXTextControl
 				}
 			}
 			Finish(line, filled, alignment, first, lines);
+		}
+
+		/// <summary>
+		/// Breaks a table row's runs into lines: the cells (parted by tabs) stand in their columns,
+		/// their text CellGap in from the column's edges and wrapped there; line k of the row holds
+		/// line k of each cell. The cells' text distances go above and below, and the row is at least
+		/// its minimum height.
+		/// </summary>
+		void WrapRow(List<Piece> runs, Font first, TableRow row, List<Line> lines)
+		{
+			Table t = row.Table;
+			List<Line> rowLines = new List<Line> { new Line() };
+			int c = 0, k = 0;
+			float left = 0, x = 0, top = 0, bottom = 0;
+			foreach (Piece run in runs)
+			{
+				foreach (Match word in Regex.Matches(run.Text ?? " ", @"\t|[^ \t]+ *| +"))
+				{
+					if (word.Value == "\t")
+					{
+						if (c + 1 == t.Widths.Count) continue;
+						left += t.Widths[c++] / 14.4f;
+						k = 0;
+						x = 0;
+						continue;
+					}
+					float width = run.Image != null ? run.Width : Measure(word.Value, run.Font);
+					float fit = run.Image != null ? width : Measure(word.Value.TrimEnd(' '), run.Font);
+					if (x + fit > t.Widths[c] / 14.4f - 2 * CellGap && x > 0)
+					{
+						k++;
+						x = 0;
+						if (word.Value.Trim() == "" && run.Image == null) continue;
+					}
+					if (k == rowLines.Count) rowLines.Add(new Line());
+					Piece p = run.Image != null ? run : new Piece { Text = word.Value, Font = run.Font, Color = run.Color };
+					p.X = left + CellGap + x;
+					p.Width = width;
+					rowLines[k].Pieces.Add(p);
+					x += width;
+				}
+			}
+			foreach (TableCellFormat f in row.Formats)
+			{
+				top = Math.Max(top, f.TopTextDistance / 14.4f);
+				bottom = Math.Max(bottom, f.BottomTextDistance / 14.4f);
+			}
+			foreach (Line line in rowLines) Finish(line, 0, System.Windows.Forms.HorizontalAlignment.Left, first, lines);
+			Line last = rowLines[rowLines.Count - 1];
+			rowLines[0].Ascent += top;
+			rowLines[0].Height += top;
+			last.Height += bottom + Math.Max(0, row.MinimumHeight / 14.4f - Height(rowLines) - bottom);
 		}
 
 		/// <summary>

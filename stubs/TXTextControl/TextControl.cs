@@ -161,7 +161,8 @@ namespace TXTextControl
 		}
 
 		/// <summary>
-		/// The number of pages the main text fills.
+		/// The number of pages the main text fills, estimated from the height of its lines on
+		/// screen; an image, a line there, counts with the height it is printed at.
 		/// </summary>
 		public int Pages
 		{
@@ -178,6 +179,7 @@ namespace TXTextControl
 					pixels = body.Lines.Length * body.Font.Height;
 				}
 				float inch100 = pixels * 100f / 96f;
+				foreach (Image image in Images.In(body)) inch100 += Math.Max(0, image.ShownSize.Height - body.Font.Height * 100f / 96f);
 				return Math.Max(1, (int)Math.Ceiling(inch100 / printable));
 			}
 		}

@@ -2,8 +2,10 @@ using System;
 using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 using TXTextControl;
@@ -183,6 +185,14 @@ namespace NordeLio.Tests
 			}
 		}
 
+		static string PdfToText(string args)
+		{
+			Process p = Process.Start(new ProcessStartInfo("pdftotext", args) { UseShellExecute = false, RedirectStandardOutput = true });
+			string text = p.StandardOutput.ReadToEnd();
+			p.WaitForExit();
+			return text;
+		}
+
 		[Fact]
 		public void PrintWritesTheTextHeaderAndPageNumberToThePrinter()
 		{
@@ -191,7 +201,13 @@ namespace NordeLio.Tests
 			DateTime start = DateTime.Now.AddSeconds(-1);
 			using (FormDriver d = new FormDriver())
 			{
-				Report(d, FormDriver.Data, @"{\rtf1\ansi{\fonttbl{\f0 Arial;}}{\footer \pard Page <<PAGENR>>\par}\pard Customer: <<Customer.Name>>\par}");
+				// Landscape, two images and a table of 90 rows: several pages.
+				string rows = string.Concat(Enumerable.Range(1, 90).Select(i => "<Row><No>" + i + "</No><Name>Item " + i + "</Name></Row>"));
+				string data = FormDriver.Data.Replace("</Report>", "<Logo>.png" + PngBase64(20, 10) + "</Logo>" + rows + "</Report>");
+				Report(d, data, @"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\paperw16838\paperh11906\landscape{\footer \pard Page <<PAGENR>> of <<PAGES>>\par}\pard Customer: <<Customer.Name>> <<Logo,80,40>>\par
+\trowd\trrh600\cellx1500\cellx6000\pard\intbl No\cell Name\cell\row
+\trowd\cellx1500\cellx6000\pard\intbl <<Row.No>>\cell <<Row.Name>>\cell\row
+\pard <<Logo,100,50>>\par}");
 				d.WithDialog("DialogForm", f => ((IButtonControl)f.AcceptButton).PerformClick(), () => d.Menu("printToolStripMenuItem1_Click"));
 			}
 			string pdf = null;
@@ -202,11 +218,19 @@ namespace NordeLio.Tests
 			}
 			Assert.True(pdf != null, "no PDF printed into " + pdfs);
 			Thread.Sleep(500);
-			Process p = Process.Start(new ProcessStartInfo("pdftotext", "\"" + pdf + "\" -") { UseShellExecute = false, RedirectStandardOutput = true });
-			string text = p.StandardOutput.ReadToEnd();
-			p.WaitForExit();
+			string text = PdfToText("\"" + pdf + "\" -");
+			string bbox = PdfToText("-bbox \"" + pdf + "\" -");
 			Assert.Contains("Customer: ACME Ltd.", text);
-			Assert.Contains("Page 1", text);
+			int pages = Regex.Matches(bbox, "<page ").Count;
+			Assert.Equal(Enumerable.Range(1, pages).Select(i => "Page " + i + " of " + pages), Regex.Matches(text, @"Page \d+ of \d+").Cast<Match>().Select(m => m.Value));
+			// Cells stand at their column (1500 twips = 75 pt from the first); the first row is 600 twips high.
+			ILookup<string, PointF> at = Regex.Matches(bbox, @"xMin=""([\d.]+)"" yMin=""([\d.]+)""[^>]*>([^<]*)<").Cast<Match>()
+				.ToLookup(m => m.Groups[3].Value, m => new PointF(float.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture), float.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture)));
+			PointF no = at["No"].Single(), name = at["Name"].Single();
+			Assert.InRange(name.X - no.X, 74, 76);
+			Assert.Equal(90, at["Item"].Count());
+			Assert.All(at["Item"], p => Assert.InRange(p.X, name.X - 0.5, name.X + 0.5));
+			Assert.InRange(at["Item"].First().Y - no.Y, 29, 31);
 		}
 	}
 }

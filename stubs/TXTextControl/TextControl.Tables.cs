@@ -360,7 +360,7 @@ namespace TXTextControl
 			}
 			copiedRows = text.Substring(b[first], Math.Min(b[last + 1], text.Length) - b[first]);
 			if (!copiedRows.EndsWith("\n", StringComparison.Ordinal)) copiedRows += "\n";
-			copiedRowsRtf = body.SelectedRtf;
+			copiedRowsRtf = RtfText.EscapeBraces(body.SelectedRtf);
 			copiedRowFormats = t.Rows.rows.GetRange(first, last - first + 1).ConvertAll(r => r.Copy(t));
 			copy();
 			copiedClipboard = ClipboardText();

@@ -239,12 +239,26 @@ namespace TXTextControl
 			using (FindReplaceForm f = new FindReplaceForm(this, true)) f.ShowDialog(FindForm());
 		}
 
-		public void Cut() { CopyTableRows(active.Cut); }
-		public void Copy() { CopyTableRows(active.Copy); }
+		public void Cut() { CopyTableRows(() => { CopyEscaped(); active.SelectedText = ""; }); }
+		public void Copy() { CopyTableRows(CopyEscaped); }
 		public void Paste() { if (!PasteTableRows()) active.Paste(); }
 		public void Undo() { active.Undo(); }
 		public void Redo() { active.Redo(); }
 		public void SelectAll() { active.SelectAll(); }
+
+		/// <summary>
+		/// Puts the selection of the active part on the clipboard, as text and as RTF with its
+		/// braces escaped (RichTextBox's Copy leaves them bare) and without the \par that the
+		/// writer puts behind a selection that ends inside a paragraph.
+		/// </summary>
+		void CopyEscaped()
+		{
+			string rtf = RtfText.EscapeBraces(active.SelectedRtf);
+			DataObject data = new DataObject();
+			data.SetData(DataFormats.Rtf, active.SelectedText.EndsWith("\n", StringComparison.Ordinal) ? rtf : RtfText.DropLastPar(rtf));
+			data.SetData(DataFormats.UnicodeText, active.SelectedText);
+			Clipboard.SetDataObject(data);
+		}
 
 		/// <summary>
 		/// Empties the document.

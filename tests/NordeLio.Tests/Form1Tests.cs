@@ -116,6 +116,23 @@ namespace NordeLio.Tests
 		}
 
 		[Fact]
+		public void CutAndPasteKeepTheBraces()
+		{
+			using (FormDriver d = new FormDriver())
+			{
+				d.Menu("newToolStripMenuItem_Click");
+				d.Text.Selection.Text = "Say {BYE} now";
+				d.Text.Selection.Start = 4;
+				d.Text.Selection.Length = 5;
+				d.Menu("cutToolStripMenuItem_Click");
+				Assert.Equal("Say  now", d.BodyText);
+				d.Text.Selection.Start = 0;
+				d.Menu("pasteToolStripMenuItem_Click");
+				Assert.Equal("{BYE}Say  now", d.BodyText);
+			}
+		}
+
+		[Fact]
 		public void ReplaceDialogReplacesEveryOccurrence()
 		{
 			using (FormDriver d = new FormDriver())

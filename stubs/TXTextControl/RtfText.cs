@@ -133,12 +133,12 @@ namespace TXTextControl
 
 		/// <summary>
 		/// Sets the alignment of each paragraph (one word per paragraph: "", \qc or \qr), given
-		/// that the writer ended every paragraph, the last one too, with \par.
+		/// that the writer ended every paragraph with \par (the last one too, unless it is empty).
 		/// </summary>
 		internal static string WriteAlignments(string rtf, IList<string> alignments)
 		{
 			List<int> pars = Pars(rtf);
-			if (pars.Count != alignments.Count) return rtf;
+			if (pars.Count != alignments.Count && pars.Count != alignments.Count - 1) return rtf;
 			StringBuilder sb = new StringBuilder(rtf);
 			for (int p = alignments.Count - 1; p >= 0; p--)
 			{

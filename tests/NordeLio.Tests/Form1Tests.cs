@@ -133,6 +133,30 @@ namespace NordeLio.Tests
 		}
 
 		[Fact]
+		public void ParagraphDialogFormatsAreSavedAfterAPaste()
+		{
+			using (FormDriver d = new FormDriver())
+			{
+				d.Menu("newToolStripMenuItem_Click");
+				d.Text.Selection.Text = "Title\nBody";
+				d.Text.Selection.Start = 0;
+				d.WithDialog("ParagraphForm", f =>
+				{
+					f.Controls.OfType<ComboBox>().First().SelectedIndex = 1;
+					((IButtonControl)f.AcceptButton).PerformClick();
+				}, () => d.Menu("paragraphToolStripMenuItem_Click"));
+				d.Text.Selection.Length = 6;
+				d.Menu("copyToolStripMenuItem_Click");
+				d.Text.Selection.Start = 10;
+				d.Menu("pasteToolStripMenuItem_Click");
+				Assert.Equal("Title\nBodyTitle\n", d.BodyText);
+				string path = Path.Combine(d.Dir, "doc.rtf");
+				Assert.True((bool)d.Call("SaveFile", path));
+				Assert.Contains(@"\pard\qc \f0\fs20 Title", File.ReadAllText(path));
+			}
+		}
+
+		[Fact]
 		public void ReplaceDialogReplacesEveryOccurrence()
 		{
 			using (FormDriver d = new FormDriver())

@@ -28,7 +28,7 @@ namespace TXTextControl
 		{
 			string text = box.Text;
 			int first = Paragraph(text, box.SelectionStart);
-			int last = Paragraph(text, box.SelectionStart + box.SelectionLength);
+			int last = Paragraph(text, box.SelectionStart + box.SelectedText.Length);
 			string[] lines = text.Split('\n');
 			int start = 0;
 			for (int i = 0; i < first; i++) start += lines[i].Length + 1;

@@ -157,6 +157,24 @@ namespace NordeLio.Tests
 		}
 
 		[Fact]
+		public void NumberingNumbersTheSelectedParagraphs()
+		{
+			using (FormDriver d = new FormDriver())
+			{
+				d.Menu("newToolStripMenuItem_Click");
+				d.Text.Selection.Text = "one\ntwo\nthree";
+				d.Text.Selection.Start = 0;
+				d.Text.Selection.Length = 7;
+				d.WithDialog("ListForm", f =>
+				{
+					f.Controls.OfType<ComboBox>().First().SelectedIndex = 2;
+					((IButtonControl)f.AcceptButton).PerformClick();
+				}, () => d.Menu("bulletsAndNumberingToolStripMenuItem_Click"));
+				Assert.Equal("1. one\n2. two\nthree", d.BodyText);
+			}
+		}
+
+		[Fact]
 		public void ReplaceDialogReplacesEveryOccurrence()
 		{
 			using (FormDriver d = new FormDriver())

@@ -10,8 +10,9 @@ namespace TXTextControl
 {
 	/// <summary>
 	/// Lays out the main text in the page's text area (page size and margins of the control, in
-	/// 1/100 inch): paragraphs with their alignment, runs of font and colour, words wrapped at
-	/// spaces, tabs every half inch, images at their scaled size. The header and footer of a page
+	/// 1/100 inch): paragraphs with their alignment and indents, runs of font and colour, words
+	/// wrapped at spaces, tabs at the paragraph's tab stops and then every half inch, images at
+	/// their scaled size. The header and footer of a page
 	/// (the first page's, else the even or odd pages', else the one for all pages) stand in the
 	/// top and bottom margins (HeaderFooterStyles.UseTopBottomMargins) or push the text inwards,
 	/// their page number fields showing the page's number. The layout is in 1/100 inch; text is
@@ -230,9 +231,10 @@ namespace TXTextControl
 			List<Line> lines = new List<Line>();
 			string text = box.Text;
 			int selStart = box.SelectionStart, selLength = box.SelectionLength;
+			List<ParagraphIndents> paragraphs = tx.IndentsOf(box);
 			tx.WithoutStatus(() =>
 			{
-				int at = 0;
+				int at = 0, k = 0;
 				foreach (string paragraph in text.Split('\n'))
 				{
 					box.Select(at, 0);
@@ -265,7 +267,8 @@ namespace TXTextControl
 					}
 					TableRow row;
 					if (rows.TryGetValue(at, out row)) WrapRow(runs, first, row, lines);
-					else Wrap(runs, first, alignment, lines);
+					else Wrap(runs, first, alignment, paragraphs[k], lines);
+					k++;
 					at += paragraph.Length + 1;
 				}
 			});
@@ -274,21 +277,22 @@ namespace TXTextControl
 		}
 
 		/// <summary>
-		/// Breaks a paragraph's runs into lines of the text area's width.
+		/// Breaks a paragraph's runs into lines of the text area's width less the indents.
 		/// </summary>
-		void Wrap(List<Piece> runs, Font first, System.Windows.Forms.HorizontalAlignment alignment, List<Line> lines)
+		void Wrap(List<Piece> runs, Font first, System.Windows.Forms.HorizontalAlignment alignment, ParagraphIndents indents, List<Line> lines)
 		{
 			Line line = new Line();
-			float x = 0, filled = 0;
+			float left = indents.Left / 14.4f, right = area.Width - indents.Right / 14.4f;
+			float x = left + indents.FirstLine / 14.4f, filled = x;
 			foreach (Piece run in runs)
 			{
 				if (run.Image != null)
 				{
-					if (x + run.Width > area.Width && line.Pieces.Count > 0)
+					if (x + run.Width > right && line.Pieces.Count > 0)
 					{
-						Finish(line, filled, alignment, first, lines);
+						Finish(line, right - filled, alignment, first, lines);
 						line = new Line();
-						x = 0;
+						x = left;
 					}
 					run.X = x;
 					line.Pieces.Add(run);
@@ -300,16 +304,21 @@ namespace TXTextControl
 				{
 					if (word.Value == "\t")
 					{
-						x = (float)Math.Floor(x / TabWidth + 1) * TabWidth;
+						float stop = (float)Math.Floor(x / TabWidth + 1) * TabWidth;
+						foreach (int t in indents.Tabs)
+						{
+							if (t / 14.4f > x) { stop = t / 14.4f; break; }
+						}
+						x = stop;
 						continue;
 					}
 					float width = Measure(word.Value, run.Font);
 					float fit = Measure(word.Value.TrimEnd(' '), run.Font);
-					if (x + fit > area.Width && line.Pieces.Count > 0)
+					if (x + fit > right && line.Pieces.Count > 0)
 					{
-						Finish(line, filled, alignment, first, lines);
+						Finish(line, right - filled, alignment, first, lines);
 						line = new Line();
-						x = 0;
+						x = left;
 						if (word.Value.Trim() == "") continue;
 					}
 					line.Pieces.Add(new Piece { X = x, Width = width, Text = word.Value, Font = run.Font, Color = run.Color });
@@ -317,7 +326,7 @@ namespace TXTextControl
 					x += width;
 				}
 			}
-			Finish(line, filled, alignment, first, lines);
+			Finish(line, right - filled, alignment, first, lines);
 		}
 
 		/// <summary>
@@ -373,9 +382,10 @@ namespace TXTextControl
 		}
 
 		/// <summary>
-		/// Sets a line's height from its pieces (a common baseline) and aligns it.
+		/// Sets a line's height from its pieces (a common baseline) and aligns it in the room
+		/// left free at its end.
 		/// </summary>
-		void Finish(Line line, float width, System.Windows.Forms.HorizontalAlignment alignment, Font first, List<Line> lines)
+		void Finish(Line line, float free, System.Windows.Forms.HorizontalAlignment alignment, Font first, List<Line> lines)
 		{
 			float descent = 0;
 			if (line.Pieces.Count == 0) line.Pieces.Add(new Piece { Text = "", Font = first, Color = Color.Black });
@@ -392,7 +402,7 @@ namespace TXTextControl
 				descent = Math.Max(descent, p.Descent);
 			}
 			line.Height = line.Ascent + descent;
-			float shift = alignment == System.Windows.Forms.HorizontalAlignment.Center ? (area.Width - width) / 2 : alignment == System.Windows.Forms.HorizontalAlignment.Right ? area.Width - width : 0;
+			float shift = alignment == System.Windows.Forms.HorizontalAlignment.Center ? free / 2 : alignment == System.Windows.Forms.HorizontalAlignment.Right ? free : 0;
 			if (shift > 0)
 			{
 				foreach (Piece p in line.Pieces) p.X += shift;

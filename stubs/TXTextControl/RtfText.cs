@@ -132,7 +132,42 @@ namespace TXTextControl
 		}
 
 		/// <summary>
-		/// Sets the alignment of each paragraph (one word per paragraph: "", \qc or \qr), given
+		/// Takes the indents and tab stops (\li \ri \fi \tx, reset by \pard) of each paragraph
+		/// out of RTF into list, a paragraph ending where the RichTextBox reader breaks the line;
+		/// the RTF without them (the reader breaks lines wrongly on indents).
+		/// </summary>
+		internal static string TakeIndents(string rtf, List<ParagraphIndents> list)
+		{
+			ParagraphIndents now = new ParagraphIndents();
+			rtf = Regex.Replace(rtf, @"\\([a-z]+)(-?\d+)? ?|\\.", m =>
+			{
+				int value = m.Groups[2].Success ? int.Parse(m.Groups[2].Value) : 0;
+				switch (m.Groups[1].Value)
+				{
+					case "pard": now = new ParagraphIndents(); break;
+					case "li": now.Left = value; return "";
+					case "ri": now.Right = value; return "";
+					case "fi": now.FirstLine = value; return "";
+					case "tx":
+						int[] tabs = now.Tabs;
+						Array.Resize(ref tabs, tabs.Length + 1);
+						tabs[tabs.Length - 1] = value;
+						now.Tabs = tabs;
+						return "";
+					case "par": case "line": case "page": case "sect":
+						list.Add(now);
+						now = now.Copy();
+						break;
+				}
+				return m.Value;
+			});
+			list.Add(now);
+			return rtf;
+		}
+
+		/// <summary>
+		/// Sets the words of each paragraph (alignment "", \qc or \qr, then indents and tab
+		/// stops), given
 		/// that the writer ended every paragraph with \par (the last one too, unless it is empty).
 		/// </summary>
 		internal static string WriteAlignments(string rtf, IList<string> alignments)

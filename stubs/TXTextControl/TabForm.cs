@@ -10,15 +10,15 @@ namespace TXTextControl
 	/// </summary>
 	internal class TabForm : Form
 	{
-		readonly RichTextBox box;
-		readonly TextBox stops = new TextBox();
+		readonly List<ParagraphIndents> paragraphs;
+		readonly TextBox stops = new TextBox { Name = "stops" };
 
-		internal TabForm(RichTextBox box)
+		internal TabForm(List<ParagraphIndents> paragraphs)
 		{
-			this.box = box;
+			this.paragraphs = paragraphs;
 			Text = "Tabs";
 			List<string> now = new List<string>();
-			foreach (int t in box.SelectionTabs) now.Add((t * 100 / 96).ToString());
+			foreach (int t in paragraphs[0].Tabs) now.Add(Math.Round(t / 14.4).ToString());
 			stops.Text = string.Join("; ", now);
 			DialogLayout.Build(this, new string[] { "Tab stops (1/100 in, separated by ;)" }, new Control[] { stops }, Apply);
 		}
@@ -29,10 +29,10 @@ namespace TXTextControl
 			foreach (string s in stops.Text.Split(new char[] { ';', ' ' }, StringSplitOptions.RemoveEmptyEntries))
 			{
 				int t;
-				if (int.TryParse(s, out t) && t > 0) tabs.Add(t * 96 / 100);
+				if (int.TryParse(s, out t) && t > 0) tabs.Add(t * 144 / 10);
 			}
 			tabs.Sort();
-			box.SelectionTabs = tabs.ToArray();
+			foreach (ParagraphIndents p in paragraphs) p.Tabs = tabs.ToArray();
 		}
 	}
 }

@@ -105,6 +105,7 @@ namespace TXTextControl
 			while (suffix < max - prefix && old[old.Length - 1 - suffix] == now[now.Length - 1 - suffix]) suffix++;
 			int oldEnd = old.Length - suffix;
 			int delta = now.Length - old.Length;
+			MoveIndents(box, old, now, prefix, oldEnd, now.Length - suffix);
 			foreach (Anchor a in anchors.FindAll(x => x.Box == box))
 			{
 				if (a.Start >= oldEnd)
@@ -232,8 +233,10 @@ namespace TXTextControl
 		{
 			List<Image> images = new List<Image>();
 			List<KeyValuePair<int, string>> parts = new List<KeyValuePair<int, string>>();
-			body.Rtf = Unpack(rtf, false, images, parts);
+			List<ParagraphIndents> paragraphs = new List<ParagraphIndents>();
+			body.Rtf = RtfText.TakeIndents(Unpack(rtf, false, images, parts), paragraphs);
 			boxTexts[body] = body.Text;
+			indents[body] = paragraphs;
 			PlaceImages(body, images);
 			string tables = Group(rtf, @"{\fonttbl") + Group(rtf, @"{\colortbl");
 			foreach (KeyValuePair<int, string> p in parts)
@@ -241,9 +244,11 @@ namespace TXTextControl
 				HeadersAndFooters.Add(PartTypes[p.Key]);
 				HeaderFooter h = HeadersAndFooters.GetItem(PartTypes[p.Key]);
 				List<Image> partImages = new List<Image>();
-				string content = Unpack(p.Value, true, partImages, null);
+				List<ParagraphIndents> partParagraphs = new List<ParagraphIndents>();
+				string content = RtfText.TakeIndents(Unpack(p.Value, true, partImages, null), partParagraphs);
 				h.Box.Rtf = @"{\rtf1\ansi" + tables + @"\pard " + content + "}";
 				boxTexts[h.Box] = h.Box.Text;
+				indents[h.Box] = partParagraphs;
 				string text = h.Box.Text;
 				if (text.EndsWith("\n")) ReplaceQuietly(h.Box, text.Length - 1, 1, "");
 				for (int at = h.Box.Text.IndexOf(PageMark); at >= 0; at = h.Box.Text.IndexOf(PageMark, at))
@@ -466,7 +471,9 @@ namespace TXTextControl
 		{
 			RichTextBox box = h.Box;
 			string text = box.Text;
-			int selStart = box.SelectionStart, selLength = box.SelectionLength;
+			int selStart = box.SelectionStart, selLength = box.SelectedText.Length;
+			List<ParagraphIndents> paragraphs = IndentsOf(box);
+			int paragraph = 0;
 			Dictionary<int, PageNumberField> fields = new Dictionary<int, PageNumberField>();
 			foreach (PageNumberField f in h.PageNumberFields.Items) fields[f.Anchor.Start] = f;
 			Dictionary<int, Image> images = new Dictionary<int, Image>();
@@ -481,6 +488,7 @@ namespace TXTextControl
 					box.Select(i, 0);
 					System.Windows.Forms.HorizontalAlignment a = box.SelectionAlignment;
 					sb.Append(a == System.Windows.Forms.HorizontalAlignment.Center ? @"\qc" : a == System.Windows.Forms.HorizontalAlignment.Right ? @"\qr" : "");
+					sb.Append(paragraphs[paragraph++].Words());
 					format = null;
 				}
 				if (i == text.Length) break;

@@ -408,18 +408,19 @@ namespace TXTextControl
 		}
 
 		/// <summary>
-		/// The alignment word of each paragraph of the main text.
+		/// The alignment, indent and tab stop words of each paragraph of the main text.
 		/// </summary>
 		List<string> Alignments()
 		{
 			List<string> words = new List<string>();
-			int start = body.SelectionStart, length = body.SelectionLength;
+			List<ParagraphIndents> paragraphs = IndentsOf(body);
+			int start = body.SelectionStart, length = body.SelectedText.Length;
 			int at = 0;
 			foreach (string line in body.Text.Split('\n'))
 			{
 				body.Select(at, 0);
 				System.Windows.Forms.HorizontalAlignment a = body.SelectionAlignment;
-				words.Add(a == System.Windows.Forms.HorizontalAlignment.Center ? @"\qc" : a == System.Windows.Forms.HorizontalAlignment.Right ? @"\qr" : "");
+				words.Add((a == System.Windows.Forms.HorizontalAlignment.Center ? @"\qc" : a == System.Windows.Forms.HorizontalAlignment.Right ? @"\qr" : "") + paragraphs[words.Count].Words());
 				at += line.Length + 1;
 			}
 			body.Select(start, length);
@@ -456,6 +457,7 @@ namespace TXTextControl
 			Tables.Clear();
 			HeadersAndFooters.Clear();
 			Images.Clear();
+			indents.Clear();
 		}
 
 		/// <summary>
@@ -566,16 +568,6 @@ namespace TXTextControl
 				active.SelectionFont = dialog.Font;
 				active.SelectionColor = dialog.Color;
 			}
-		}
-
-		public void ParagraphFormatDialog()
-		{
-			using (ParagraphForm f = new ParagraphForm(active)) f.ShowDialog(FindForm());
-		}
-
-		public void TabDialog()
-		{
-			using (TabForm f = new TabForm(active)) f.ShowDialog(FindForm());
 		}
 
 		public void ListFormatDialog()

@@ -133,7 +133,7 @@ namespace NordeLio.Tests
 		}
 
 		[Fact]
-		public void ParagraphDialogFormatsAreSavedAfterAPaste()
+		public void ParagraphAndTabsDialogsFormatsAreSavedAfterAPasteAndReopened()
 		{
 			using (FormDriver d = new FormDriver())
 			{
@@ -143,8 +143,16 @@ namespace NordeLio.Tests
 				d.WithDialog("ParagraphForm", f =>
 				{
 					f.Controls.OfType<ComboBox>().First().SelectedIndex = 1;
+					((NumericUpDown)f.Controls["left"]).Value = 100;
+					((NumericUpDown)f.Controls["right"]).Value = 50;
+					((NumericUpDown)f.Controls["firstLine"]).Value = -25;
 					((IButtonControl)f.AcceptButton).PerformClick();
 				}, () => d.Menu("paragraphToolStripMenuItem_Click"));
+				d.WithDialog("TabForm", f =>
+				{
+					f.Controls["stops"].Text = "300; 150";
+					((IButtonControl)f.AcceptButton).PerformClick();
+				}, () => d.Menu("tabsToolStripMenuItem_Click"));
 				d.Text.Selection.Length = 6;
 				d.Menu("copyToolStripMenuItem_Click");
 				d.Text.Selection.Start = 10;
@@ -152,7 +160,12 @@ namespace NordeLio.Tests
 				Assert.Equal("Title\nBodyTitle\n", d.BodyText);
 				string path = Path.Combine(d.Dir, "doc.rtf");
 				Assert.True((bool)d.Call("SaveFile", path));
-				Assert.Contains(@"\pard\qc \f0\fs20 Title", File.ReadAllText(path));
+				Assert.Contains(@"\pard\qc\li1440\ri720\fi-360\tx2160\tx4320 \f0\fs20 Title", File.ReadAllText(path));
+				d.Menu("newToolStripMenuItem_Click");
+				d.Call("FileOpen", path);
+				d.Text.Selection.Start = 2;
+				d.WithDialog("ParagraphForm", f => Assert.Equal(-25, ((NumericUpDown)f.Controls["firstLine"]).Value), () => d.Menu("paragraphToolStripMenuItem_Click"));
+				d.WithDialog("TabForm", f => Assert.Equal("150; 300", f.Controls["stops"].Text), () => d.Menu("tabsToolStripMenuItem_Click"));
 			}
 		}
 

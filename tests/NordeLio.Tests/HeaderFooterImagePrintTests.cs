@@ -194,7 +194,7 @@ namespace NordeLio.Tests
 		}
 
 		[Fact]
-		public void PrintWritesTheTextHeaderAndPageNumberToThePrinter()
+		public void PrintWritesTheTextIndentsTabStopsTablesAndPageNumbersToThePrinter()
 		{
 			// The printer of the test machine is CUPS' PDF printer; cups-pdf writes to ~/PDF.
 			string pdfs = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "PDF");
@@ -204,7 +204,7 @@ namespace NordeLio.Tests
 				// Landscape, two images and a table of 90 rows: several pages.
 				string rows = string.Concat(Enumerable.Range(1, 90).Select(i => "<Row><No>" + i + "</No><Name>Item " + i + "</Name></Row>"));
 				string data = FormDriver.Data.Replace("</Report>", "<Logo>.png" + PngBase64(20, 10) + "</Logo>" + rows + "</Report>");
-				Report(d, data, @"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\paperw16838\paperh11906\landscape{\footer \pard Page <<PAGENR>> of <<PAGES>>\par}\pard Customer: <<Customer.Name>> <<Logo,80,40>>\par
+				Report(d, data, @"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\paperw16838\paperh11906\landscape{\footer \pard Page <<PAGENR>> of <<PAGES>>\par}\pard Customer: <<Customer.Name>> <<Logo,80,40>>\par\pard\li1440\tx2880 Indented\tab Tabbed\par
 \trowd\trrh600\cellx1500\cellx6000\pard\intbl No\cell Name\cell\row
 \trowd\cellx1500\cellx6000\pard\intbl <<Row.No>>\cell <<Row.Name>>\cell\row
 \pard <<Logo,100,50>>\par}");
@@ -231,6 +231,10 @@ namespace NordeLio.Tests
 			Assert.Equal(90, at["Item"].Count());
 			Assert.All(at["Item"], p => Assert.InRange(p.X, name.X - 0.5, name.X + 0.5));
 			Assert.InRange(at["Item"].First().Y - no.Y, 29, 31);
+			// 1 inch (72 points) indent, the tab stop at 2 inches.
+			PointF customer = at["Customer:"].Single();
+			Assert.InRange(at["Indented"].Single().X - customer.X, 71, 73);
+			Assert.InRange(at["Tabbed"].Single().X - customer.X, 143, 145);
 		}
 	}
 }

@@ -63,6 +63,7 @@ namespace TXTextControl
 			HeadersAndFooters = new HeaderFooterCollection(this);
 			Images = new ImageCollection(this);
 			TextFrames = new TextFrameCollection();
+			InitParts();
 			body.TextChanged += (s, e) => OnTextChanged();
 			body.SelectionChanged += (s, e) => ShowStatus();
 			body.KeyDown += (s, e) => OnKeyDown(e);
@@ -71,7 +72,7 @@ namespace TXTextControl
 			body.MouseWheel += (s, e) => OnMouseWheel(e);
 			body.VScroll += (s, e) => VScroll?.Invoke(this, EventArgs.Empty);
 			BackColor = Color.White;
-			InitParts();
+			ClearSteps();
 		}
 
 		/// <summary>
@@ -242,8 +243,6 @@ namespace TXTextControl
 		public void Cut() { CopyTableRows(() => { CopyEscaped(); active.SelectedText = ""; }); }
 		public void Copy() { CopyTableRows(CopyEscaped); }
 		public void Paste() { if (!PasteTableRows()) active.Paste(); }
-		public void Undo() { active.Undo(); }
-		public void Redo() { active.Redo(); }
 		public void SelectAll() { active.SelectAll(); }
 
 		/// <summary>
@@ -270,6 +269,7 @@ namespace TXTextControl
 			RtfText.AddFont("Arial", fontFallbacks);
 			body.ClearUndo();
 			ShowStatus();
+			ClearSteps();
 		}
 
 		/// <summary>
@@ -299,6 +299,7 @@ namespace TXTextControl
 			settings.LoadedFile = path;
 			settings.PageSize = size;
 			settings.PageMargins = pageMargins;
+			ClearSteps();
 		}
 
 		public void Load(byte[] data, BinaryStreamType type)
@@ -308,6 +309,7 @@ namespace TXTextControl
 			LoadRtf(RtfText.Bytes.GetString(data), ref size, ref pageMargins);
 			PageSize = size;
 			PageMargins = pageMargins;
+			ClearSteps();
 		}
 
 		/// <summary>
@@ -489,7 +491,11 @@ namespace TXTextControl
 
 		void OnTextChanged()
 		{
-			if (quiet == 0) Changed?.Invoke(this, EventArgs.Empty);
+			if (quiet == 0)
+			{
+				Changed?.Invoke(this, EventArgs.Empty);
+				Step();
+			}
 			ShowStatus();
 		}
 

@@ -116,7 +116,7 @@ namespace NordeLio.Tests
 		}
 
 		[Fact]
-		public void CutAndPasteKeepTheBraces()
+		public void CutAndPasteKeepTheBracesAndUndoAndRedoStepThroughThem()
 		{
 			using (FormDriver d = new FormDriver())
 			{
@@ -128,6 +128,15 @@ namespace NordeLio.Tests
 				Assert.Equal("Say  now", d.BodyText);
 				d.Text.Selection.Start = 0;
 				d.Menu("pasteToolStripMenuItem_Click");
+				Assert.Equal("{BYE}Say  now", d.BodyText);
+				d.Menu("undoToolStripMenuItem_Click");
+				Assert.Equal("Say  now", d.BodyText);
+				d.Menu("undoToolStripMenuItem_Click");
+				Assert.Equal("Say {BYE} now", d.BodyText);
+				d.Menu("redoToolStripMenuItem_Click");
+				Assert.Equal("Say  now", d.BodyText);
+				Assert.Equal(4, d.Text.Selection.Start);
+				d.Menu("redoToolStripMenuItem_Click");
 				Assert.Equal("{BYE}Say  now", d.BodyText);
 			}
 		}

@@ -39,7 +39,7 @@ namespace TXTextControl
 		{
 			if (!stepping) return;
 			stepping = false;
-			shown = GetRtf(pageSize, margins);
+			WithoutStatus(() => shown = GetRtf(pageSize, margins));
 		}
 
 		/// <summary>
@@ -50,7 +50,7 @@ namespace TXTextControl
 			undoSteps.Clear();
 			redoSteps.Clear();
 			stepping = false;
-			shown = GetRtf(pageSize, margins);
+			WithoutStatus(() => shown = GetRtf(pageSize, margins));
 		}
 
 		public void Undo() { StepBack(undoSteps, redoSteps); }

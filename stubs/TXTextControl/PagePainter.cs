@@ -12,8 +12,8 @@ namespace TXTextControl
 	/// Lays out the main text in the page's text area (page size and margins of the control, in
 	/// 1/100 inch): paragraphs with their alignment and indents, runs of font and colour, words
 	/// wrapped at spaces, tabs at the paragraph's tab stops and then every half inch, images at
-	/// their scaled size. The header and footer of a page
-	/// (the first page's, else the even or odd pages', else the one for all pages) stand in the
+	/// their scaled size. The header and footer of a page (the first page's, else the even or
+	/// odd pages', else the one for all pages) stand in the
 	/// top and bottom margins (HeaderFooterStyles.UseTopBottomMargins) or push the text inwards,
 	/// their page number fields showing the page's number. The layout is in 1/100 inch; text is
 	/// measured in points. A printer page is drawn in points, with fonts sized in world units

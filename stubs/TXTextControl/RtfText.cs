@@ -9,10 +9,10 @@ using System.Text.RegularExpressions;
 namespace TXTextControl
 {
 	/// <summary>
-	/// RichTextBox (Mono) reads RTF but writes it poorly: it drops page size and margins and
-	/// paragraph alignment, writes the font it fell back to instead of the one asked for, and
-	/// adds an empty paragraph at the end on every round trip. These helpers read what it drops
-	/// before the RTF is handed to it, and mend what it writes.
+	/// RichTextBox (Mono) reads RTF but writes it poorly: it drops page size and margins,
+	/// paragraph alignment, indents and tab stops, writes the font it fell back to instead of
+	/// the one asked for, and adds an empty paragraph at the end on every round trip. These
+	/// helpers read what it drops before the RTF is handed to it, and mend what it writes.
 	/// </summary>
 	internal static class RtfText
 	{
@@ -167,8 +167,8 @@ namespace TXTextControl
 
 		/// <summary>
 		/// Sets the words of each paragraph (alignment "", \qc or \qr, then indents and tab
-		/// stops), given
-		/// that the writer ended every paragraph with \par (the last one too, unless it is empty).
+		/// stops), given that the writer ended every paragraph with \par (the last one too,
+		/// unless it is empty).
 		/// </summary>
 		internal static string WriteAlignments(string rtf, IList<string> alignments)
 		{

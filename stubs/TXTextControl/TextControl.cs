@@ -242,8 +242,19 @@ namespace TXTextControl
 
 		public void Cut() { CopyTableRows(() => { CopyEscaped(); active.SelectedText = ""; }); }
 		public void Copy() { CopyTableRows(CopyEscaped); }
-		public void Paste() { if (!PasteTableRows()) active.Paste(); }
+		public void Paste() { if (!PasteTableRows()) PasteBehind(); }
 		public void SelectAll() { active.SelectAll(); }
+
+		/// <summary>
+		/// Pastes into the active part and puts the caret behind what came in (RichTextBox leaves
+		/// it one short after RTF that ends inside a paragraph, as CopyEscaped writes it).
+		/// </summary>
+		void PasteBehind()
+		{
+			int at = active.SelectionStart, rest = active.Text.Length - active.SelectedText.Length;
+			active.Paste();
+			active.Select(at + active.Text.Length - rest, 0);
+		}
 
 		/// <summary>
 		/// Puts the selection of the active part on the clipboard, as text and as RTF with its

@@ -126,9 +126,10 @@ namespace NordeLio.Tests
 				d.Text.Selection.Length = 5;
 				d.Menu("cutToolStripMenuItem_Click");
 				Assert.Equal("Say  now", d.BodyText);
-				d.Text.Selection.Start = 0;
+				d.Text.Selection.Start = 8;
 				d.Menu("pasteToolStripMenuItem_Click");
-				Assert.Equal("{BYE}Say  now", d.BodyText);
+				Assert.Equal("Say  now{BYE}", d.BodyText);
+				Assert.Equal(13, d.Text.Selection.Start);
 				d.Menu("undoToolStripMenuItem_Click");
 				Assert.Equal("Say  now", d.BodyText);
 				d.Menu("undoToolStripMenuItem_Click");
@@ -137,7 +138,7 @@ namespace NordeLio.Tests
 				Assert.Equal("Say  now", d.BodyText);
 				Assert.Equal(4, d.Text.Selection.Start);
 				d.Menu("redoToolStripMenuItem_Click");
-				Assert.Equal("{BYE}Say  now", d.BodyText);
+				Assert.Equal("Say  now{BYE}", d.BodyText);
 			}
 		}
 

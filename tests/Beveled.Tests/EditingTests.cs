@@ -57,6 +57,8 @@ namespace Beveled.Tests
                     OnMouseDown(new MouseButtonEventArgs((int)((ndc.X + 1) / 2 * ClientSize.Width),
                         (int)((1 - ndc.Y) / 2 * ClientSize.Height), MouseButton.Left, true));
                 }
+                // A frame may still come before the window closes: click once only.
+                points = new Point3d[0];
                 Exit();
             }
         }

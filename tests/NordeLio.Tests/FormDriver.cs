@@ -121,7 +121,7 @@ Total: <<Total,0.00>> Date: <<DATE,yyyy-MM-dd>>\par
 			{
 				foreach (Form f in Application.OpenForms)
 				{
-					if (f.GetType().Name != typeName) continue;
+					if (f.GetType().Name != typeName || !f.Visible) continue;
 					timer.Stop();
 					try { action(f); }
 					catch (Exception ex) { failure = ex; }

@@ -27,8 +27,8 @@ namespace TXTextControl
 		void Apply()
 		{
 			string text = box.Text;
-			int first = Paragraph(text, box.SelectionStart);
-			int last = Paragraph(text, box.SelectionStart + box.SelectedText.Length);
+			int first = TextControl.Breaks(text, 0, box.SelectionStart);
+			int last = TextControl.Breaks(text, 0, box.SelectionStart + box.SelectedText.Length);
 			string[] lines = text.Split('\n');
 			int start = 0;
 			for (int i = 0; i < first; i++) start += lines[i].Length + 1;
@@ -41,19 +41,6 @@ namespace TXTextControl
 				box.SelectedText = mark;
 				start += lines[i].Length - m.Length + mark.Length + 1;
 			}
-		}
-
-		/// <summary>
-		/// The 0-based paragraph of a text position.
-		/// </summary>
-		static int Paragraph(string text, int position)
-		{
-			int count = 0;
-			for (int i = 0; i < position && i < text.Length; i++)
-			{
-				if (text[i] == '\n') count++;
-			}
-			return count;
 		}
 	}
 }

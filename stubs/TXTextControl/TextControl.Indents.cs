@@ -40,7 +40,10 @@ namespace TXTextControl
 			return IndentsOf(active).GetRange(first, Breaks(text, start, start + active.SelectedText.Length) + 1);
 		}
 
-		static int Breaks(string text, int from, int to)
+		/// <summary>
+		/// The line breaks of text from from to to: the 0-based paragraph of position to, for from 0.
+		/// </summary>
+		internal static int Breaks(string text, int from, int to)
 		{
 			int count = 0;
 			for (int i = from; i < to && i < text.Length; i++)

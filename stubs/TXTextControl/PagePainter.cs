@@ -44,22 +44,35 @@ namespace TXTextControl
 		/// </summary>
 		const float CellGap = 7.5f;
 
+		/// <summary>
+		/// Measuring is shared by all painters (TextControl.Pages makes one on each change).
+		/// </summary>
+		static readonly Graphics g = Graphics.FromImage(new Bitmap(1, 1));
+		static readonly StringFormat format = (StringFormat)StringFormat.GenericTypographic.Clone();
+		static readonly Dictionary<Font, Font> worldFonts = new Dictionary<Font, Font>();
+		static readonly Dictionary<string, Font> readFonts = new Dictionary<string, Font>();
+		static readonly Dictionary<Font, Dictionary<string, float>> widths = new Dictionary<Font, Dictionary<string, float>>();
+
 		readonly TextControl tx;
-		readonly StringFormat format;
-		readonly Bitmap measureBitmap = new Bitmap(1, 1);
+		readonly bool aligned;
 		readonly RectangleF area;
 		readonly List<Line> body;
 		readonly List<int> pageStarts = new List<int>();
-		readonly Graphics g;
-		readonly Dictionary<Font, Font> worldFonts = new Dictionary<Font, Font>();
 
-		internal PagePainter(TextControl tx)
+		static PagePainter()
+		{
+			g.PageUnit = GraphicsUnit.Point;
+			format.FormatFlags |= StringFormatFlags.MeasureTrailingSpaces;
+		}
+
+		/// <summary>
+		/// Lays the pages out; aligned reads each paragraph's alignment too (for drawing: the
+		/// page count does not need it, and reading it moves the selection, slow under Mono).
+		/// </summary>
+		internal PagePainter(TextControl tx, bool aligned)
 		{
 			this.tx = tx;
-			g = Graphics.FromImage(measureBitmap);
-			g.PageUnit = GraphicsUnit.Point;
-			format = (StringFormat)StringFormat.GenericTypographic.Clone();
-			format.FormatFlags |= StringFormatFlags.MeasureTrailingSpaces;
+			this.aligned = aligned;
 			PageMargins m = tx.PageMargins;
 			area = new RectangleF(m.Left, m.Top, Math.Max(50, tx.PageSize.Width - m.Left - m.Right), tx.PageSize.Height - m.Top - m.Bottom);
 			body = Layout(tx.BodyBox, null, 1);
@@ -132,10 +145,14 @@ namespace TXTextControl
 
 		/// <summary>
 		/// The width of text in 1/100 inch, measured in points at ten times the size (Mono gives
-		/// whole units).
+		/// whole units), and kept (measuring is slow under Mono).
 		/// </summary>
 		float Measure(string text, Font font)
 		{
+			Dictionary<string, float> known;
+			if (!widths.TryGetValue(font, out known)) widths[font] = known = new Dictionary<string, float>();
+			float width;
+			if (known.TryGetValue(text, out width)) return width;
 			Font world = WorldFont(font);
 			Font large;
 			if (!worldFonts.TryGetValue(world, out large))
@@ -143,7 +160,7 @@ namespace TXTextControl
 				large = new Font(world.FontFamily, world.Size * 10, world.Style, GraphicsUnit.World);
 				worldFonts[world] = large;
 			}
-			return g.MeasureString(text, large, PointF.Empty, format).Width / 7.2f;
+			return known[text] = g.MeasureString(text, large, PointF.Empty, format).Width / 7.2f;
 		}
 
 		Font WorldFont(Font font)
@@ -230,22 +247,28 @@ namespace TXTextControl
 			}
 			List<Line> lines = new List<Line>();
 			string text = box.Text;
-			int selStart = box.SelectionStart, selLength = box.SelectionLength;
+			Font[] fonts;
+			Color[] colors;
+			ReadRuns(box, text, out fonts, out colors);
+			int selStart = box.SelectionStart, selLength = box.SelectedText.Length;
 			List<ParagraphIndents> paragraphs = tx.IndentsOf(box);
 			tx.WithoutStatus(() =>
 			{
 				int at = 0, k = 0;
 				foreach (string paragraph in text.Split('\n'))
 				{
-					box.Select(at, 0);
-					System.Windows.Forms.HorizontalAlignment alignment = box.SelectionAlignment;
-					Font first = box.SelectionFont ?? box.Font;
+					System.Windows.Forms.HorizontalAlignment alignment = System.Windows.Forms.HorizontalAlignment.Left;
+					if (aligned)
+					{
+						box.Select(at, 0);
+						alignment = box.SelectionAlignment;
+					}
+					Font first = fonts[at];
 					List<Piece> runs = new List<Piece>();
 					for (int i = at; i < at + paragraph.Length; i++)
 					{
-						box.Select(i, 1);
-						Font font = box.SelectionFont ?? box.Font;
-						Color color = box.SelectionColor;
+						Font font = fonts[i];
+						Color color = colors[i];
 						PageNumberField field;
 						Image image;
 						if (fields.TryGetValue(i, out field))
@@ -261,7 +284,7 @@ namespace TXTextControl
 						else if (text[i] != ImageCollection.Placeholder)
 						{
 							Piece last = runs.Count > 0 ? runs[runs.Count - 1] : null;
-							if (last != null && last.Text != null && last.Font.Equals(font) && last.Color == color) last.Text += text[i];
+							if (last != null && last.Text != null && last.Font == font && last.Color == color) last.Text += text[i];
 							else runs.Add(new Piece { Text = text[i].ToString(), Font = font, Color = color });
 						}
 					}
@@ -272,8 +295,81 @@ namespace TXTextControl
 					at += paragraph.Length + 1;
 				}
 			});
-			box.Select(selStart, selLength);
+			if (aligned) box.Select(selStart, selLength);
 			return lines;
+		}
+
+		/// <summary>
+		/// The font and colour of each character of a box's text (and of its end), read from the
+		/// RTF that the box writes rather than by selecting each character (slow under Mono). The
+		/// writer gives each character once, in the order of the text (\par for a line break,
+		/// \' and the character's code in hexadecimal for one beyond ASCII), the font and size
+		/// words, \b \i \ul \strike (0: off) and \cf, the colour table starting with the
+		/// colour of the first character.
+		/// </summary>
+		static void ReadRuns(RichTextBox box, string text, out Font[] fonts, out Color[] colors)
+		{
+			fonts = new Font[text.Length + 1];
+			colors = new Color[text.Length + 1];
+			string rtf = RtfText.EscapeBraces(box.Rtf);
+			List<string> names = new List<string>();
+			foreach (Match m in Regex.Matches(TextControl.Group(rtf, @"{\fonttbl"), @"\\fcharset\d+ ([^;]*);")) names.Add(m.Groups[1].Value);
+			List<Color> table = new List<Color>();
+			foreach (Match m in Regex.Matches(TextControl.Group(rtf, @"{\colortbl"), @"\\red(\d+)\\green(\d+)\\blue(\d+);"))
+			{
+				table.Add(Color.FromArgb(int.Parse(m.Groups[1].Value), int.Parse(m.Groups[2].Value), int.Parse(m.Groups[3].Value)));
+			}
+			string name = box.Font.Name;
+			float size = box.Font.SizeInPoints;
+			FontStyle style = box.Font.Style;
+			Color color = table.Count > 0 ? table[0] : box.ForeColor;
+			Font font = null;
+			const string generator = @"{\*\generator Mono RichTextBox;}";
+			int i = rtf.IndexOf(generator, StringComparison.Ordinal), at = 0;
+			for (i = i < 0 ? rtf.Length : i + generator.Length; i < rtf.Length && at <= text.Length; i++)
+			{
+				char c = rtf[i];
+				if (c == '\r' || c == '\n' || c == '{' || c == '}') continue;
+				if (c == '\\' && i + 1 < rtf.Length && char.IsLetter(rtf[i + 1]))
+				{
+					Match m = TextControl.ControlWord.Match(rtf, i);
+					int value = m.Groups[2].Success ? int.Parse(m.Groups[2].Value) : 1;
+					i += m.Length - 1;
+					if (m.Groups[1].Value != "par") font = null;
+					switch (m.Groups[1].Value)
+					{
+						case "f": if (value < names.Count) name = names[value]; continue;
+						case "fs": size = value / 2f; continue;
+						case "b": style = value != 0 ? style | FontStyle.Bold : style & ~FontStyle.Bold; continue;
+						case "i": style = value != 0 ? style | FontStyle.Italic : style & ~FontStyle.Italic; continue;
+						case "ul": style = value != 0 ? style | FontStyle.Underline : style & ~FontStyle.Underline; continue;
+						case "ulnone": style &= ~FontStyle.Underline; continue;
+						case "strike": style = value != 0 ? style | FontStyle.Strikeout : style & ~FontStyle.Strikeout; continue;
+						case "cf": if (value < table.Count) color = table[value]; continue;
+						case "par": break;
+						default: continue;
+					}
+				}
+				else if (c == '\\' && i + 1 < rtf.Length)
+				{
+					// In a run holding \ { or }, the writer doubles the backslash of \' too.
+					if (rtf[i + 1] == '\\' && at < text.Length && text[at] != '\\') i++;
+					if (rtf[i + 1] == '\'' && at < text.Length) i += 1 + ((int)text[at]).ToString("X").Length;
+					else i++;
+				}
+				if (font == null)
+				{
+					string key = name + "|" + size + "|" + style;
+					if (!readFonts.TryGetValue(key, out font)) readFonts[key] = font = new Font(name, size, style);
+				}
+				fonts[at] = font;
+				colors[at++] = color;
+			}
+			for (; at <= text.Length; at++)
+			{
+				fonts[at] = at > 0 ? fonts[at - 1] : box.Font;
+				colors[at] = at > 0 ? colors[at - 1] : color;
+			}
 		}
 
 		/// <summary>
@@ -300,9 +396,9 @@ namespace TXTextControl
 					filled = x;
 					continue;
 				}
-				foreach (Match word in Regex.Matches(run.Text, @"\t|[^ \t]+ *| +"))
+				foreach (string word in Words(run.Text))
 				{
-					if (word.Value == "\t")
+					if (word == "\t")
 					{
 						float stop = (float)Math.Floor(x / TabWidth + 1) * TabWidth;
 						foreach (int t in indents.Tabs)
@@ -312,16 +408,16 @@ namespace TXTextControl
 						x = stop;
 						continue;
 					}
-					float width = Measure(word.Value, run.Font);
-					float fit = Measure(word.Value.TrimEnd(' '), run.Font);
+					float width = Measure(word, run.Font);
+					float fit = Measure(word.TrimEnd(' '), run.Font);
 					if (x + fit > right && line.Pieces.Count > 0)
 					{
 						Finish(line, right - filled, alignment, first, lines);
 						line = new Line();
 						x = left;
-						if (word.Value.Trim() == "") continue;
+						if (word.Trim() == "") continue;
 					}
-					line.Pieces.Add(new Piece { X = x, Width = width, Text = word.Value, Font = run.Font, Color = run.Color });
+					line.Pieces.Add(new Piece { X = x, Width = width, Text = word, Font = run.Font, Color = run.Color });
 					filled = x + fit;
 					x += width;
 				}
@@ -343,9 +439,9 @@ namespace TXTextControl
 			float left = 0, x = 0, top = 0, bottom = 0;
 			foreach (Piece run in runs)
 			{
-				foreach (Match word in Regex.Matches(run.Text ?? " ", @"\t|[^ \t]+ *| +"))
+				foreach (string word in Words(run.Text ?? " "))
 				{
-					if (word.Value == "\t")
+					if (word == "\t")
 					{
 						if (c + 1 == t.Widths.Count) continue;
 						left += t.Widths[c++] / 14.4f;
@@ -353,16 +449,16 @@ namespace TXTextControl
 						x = 0;
 						continue;
 					}
-					float width = run.Image != null ? run.Width : Measure(word.Value, run.Font);
-					float fit = run.Image != null ? width : Measure(word.Value.TrimEnd(' '), run.Font);
+					float width = run.Image != null ? run.Width : Measure(word, run.Font);
+					float fit = run.Image != null ? width : Measure(word.TrimEnd(' '), run.Font);
 					if (x + fit > t.Widths[c] / 14.4f - 2 * CellGap && x > 0)
 					{
 						k++;
 						x = 0;
-						if (word.Value.Trim() == "" && run.Image == null) continue;
+						if (word.Trim() == "" && run.Image == null) continue;
 					}
 					if (k == rowLines.Count) rowLines.Add(new Line());
-					Piece p = run.Image != null ? run : new Piece { Text = word.Value, Font = run.Font, Color = run.Color };
+					Piece p = run.Image != null ? run : new Piece { Text = word, Font = run.Font, Color = run.Color };
 					p.X = left + CellGap + x;
 					p.Width = width;
 					rowLines[k].Pieces.Add(p);
@@ -379,6 +475,24 @@ namespace TXTextControl
 			rowLines[0].Ascent += top;
 			rowLines[0].Height += top;
 			last.Height += bottom + Math.Max(0, row.MinimumHeight / 14.4f - Height(rowLines) - bottom);
+		}
+
+		/// <summary>
+		/// A run's text in words: a tab, a word with the spaces behind it, or spaces.
+		/// </summary>
+		static IEnumerable<string> Words(string text)
+		{
+			for (int i = 0; i < text.Length;)
+			{
+				int end = i + 1;
+				if (text[i] != '\t')
+				{
+					while (end < text.Length && text[i] != ' ' && text[end] != ' ' && text[end] != '\t') end++;
+					while (end < text.Length && text[end] == ' ') end++;
+				}
+				yield return text.Substring(i, end - i);
+				i = end;
+			}
 		}
 
 		/// <summary>

@@ -216,7 +216,7 @@ namespace TXTextControl
 
 		// ---- RTF ----
 
-		static readonly Regex ControlWord = new Regex(@"\G\\([a-z]+)(-?\d+)? ?");
+		internal static readonly Regex ControlWord = new Regex(@"\G\\([a-z]+)(-?\d+)? ?");
 		static readonly Regex GroupWord = new Regex(@"\G\{\s*(\\\*)?\\([a-z]+) ?");
 		static readonly string[] PartWords = { "header", "headerf", "headerl", "headerr", "footer", "footerf", "footerl", "footerr" };
 		static readonly HeaderFooterType[] PartTypes =
@@ -276,7 +276,7 @@ namespace TXTextControl
 		/// <summary>
 		/// A whole group of the RTF starting with the given text, or "".
 		/// </summary>
-		static string Group(string rtf, string start)
+		internal static string Group(string rtf, string start)
 		{
 			int at = rtf.IndexOf(start, StringComparison.Ordinal);
 			int end = at < 0 ? -1 : GroupEnd(rtf, at);

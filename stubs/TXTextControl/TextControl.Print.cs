@@ -70,7 +70,7 @@ namespace TXTextControl
 			document.BeginPrint += (s, e) => { painter = null; page = 0; };
 			document.PrintPage += (s, e) =>
 			{
-				if (painter == null) painter = new PagePainter(this);
+				if (painter == null) painter = new PagePainter(this, true);
 				page++;
 				painter.Paint(e.Graphics, page, new PointF(e.PageSettings.HardMarginX, e.PageSettings.HardMarginY), document.PrintController.IsPreview);
 				e.HasMorePages = page < painter.PageCount;

@@ -40,6 +40,7 @@ namespace TXTextControl
 		readonly RichTextBox body;
 		RichTextBox active;
 		int quiet;
+		int pages;
 		int zoom = 100;
 		ButtonBar buttonBar;
 		StatusBar statusBar;
@@ -162,26 +163,22 @@ namespace TXTextControl
 		}
 
 		/// <summary>
-		/// The number of pages the main text fills, estimated from the height of its lines on
-		/// screen; an image, a line there, counts with the height it is printed at.
+		/// The number of pages the main text fills, as the printout and the preview lay them out;
+		/// kept while one message is handled, until the text changes (a key press reads it three
+		/// times: Changed and the status bar after the text and the selection change).
 		/// </summary>
 		public int Pages
 		{
 			get
 			{
-				int printable = Math.Max(1, pageSize.Height - margins.Top - margins.Bottom);
-				float pixels = 0;
-				if (body.TextLength > 0 && body.IsHandleCreated)
+				if (pages > 0) return pages;
+				int count = new PagePainter(this, false).PageCount;
+				if (IsHandleCreated)
 				{
-					pixels = body.GetPositionFromCharIndex(body.TextLength - 1).Y - body.GetPositionFromCharIndex(0).Y + body.Font.Height;
+					pages = count;
+					BeginInvoke((Action)(() => pages = 0));
 				}
-				if (pixels <= body.Font.Height)
-				{
-					pixels = body.Lines.Length * body.Font.Height;
-				}
-				float inch100 = pixels * 100f / 96f;
-				foreach (Image image in Images.In(body)) inch100 += Math.Max(0, image.ShownSize.Height - body.Font.Height * 100f / 96f);
-				return Math.Max(1, (int)Math.Ceiling(inch100 / printable));
+				return count;
 			}
 		}
 
@@ -502,6 +499,7 @@ namespace TXTextControl
 
 		void OnTextChanged()
 		{
+			pages = 0;
 			if (quiet == 0)
 			{
 				Changed?.Invoke(this, EventArgs.Empty);

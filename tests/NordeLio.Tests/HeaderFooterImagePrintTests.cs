@@ -201,14 +201,20 @@ namespace NordeLio.Tests
 			DateTime start = DateTime.Now.AddSeconds(-1);
 			using (FormDriver d = new FormDriver())
 			{
-				// Landscape, two images and a table of 90 rows: several pages.
+				// Landscape, two images and a table of 90 rows 0.3 inch high: several pages.
 				string rows = string.Concat(Enumerable.Range(1, 90).Select(i => "<Row><No>" + i + "</No><Name>Item " + i + "</Name></Row>"));
 				string data = FormDriver.Data.Replace("</Report>", "<Logo>.png" + PngBase64(20, 10) + "</Logo>" + rows + "</Report>");
 				Report(d, data, @"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\paperw16838\paperh11906\landscape{\footer \pard Page <<PAGENR>> of <<PAGES>>\par}\pard Customer: <<Customer.Name>> <<Logo,80,40>>\par\pard\li1440\tx2880 Indented\tab Tabbed\par
 \trowd\trrh600\cellx1500\cellx6000\pard\intbl No\cell Name\cell\row
-\trowd\cellx1500\cellx6000\pard\intbl <<Row.No>>\cell <<Row.Name>>\cell\row
+\trowd\trrh432\cellx1500\cellx6000\pard\intbl <<Row.No>>\cell <<Row.Name>>\cell\row
 \pard <<Logo,100,50>>\par}");
+				// A selection over several lines comes back as it was after the layout read the alignments.
+				d.Text.Selection.Start = 5;
+				d.Text.Selection.Length = 60;
+				int length = d.Text.Selection.Length;
 				d.WithDialog("DialogForm", f => ((IButtonControl)f.AcceptButton).PerformClick(), () => d.Menu("printToolStripMenuItem1_Click"));
+				Assert.Equal(5, d.Text.Selection.Start);
+				Assert.Equal(length, d.Text.Selection.Length);
 			}
 			string pdf = null;
 			for (int i = 0; i < 60 && pdf == null; i++)

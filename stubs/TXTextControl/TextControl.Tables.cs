@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 
 namespace TXTextControl
@@ -33,6 +34,7 @@ namespace TXTextControl
 		string copiedClipboard;
 		List<TableRow> copiedRowFormats;
 		List<Table> readTables = new List<Table>();
+		static readonly Regex RowWords = new Regex(@"\\(cell|row|pard|q[lcrj])(?![a-z])");
 
 		internal RichTextBox MainBox
 		{
@@ -158,7 +160,14 @@ namespace TXTextControl
 						{
 							table = new Table(Tables, 0, 0, new int[0]);
 							read.Add(table);
-							sb.Append(@"{\uc1\u57344?}");
+							// RichTextBox gives a line the alignment in force at its first character, the
+							// mark: the mark takes the alignment of the row's first paragraph.
+							string alignment = "";
+							for (Match m = RowWords.Match(rtf, i); m.Success && m.Groups[1].Value != "cell" && m.Groups[1].Value != "row"; m = m.NextMatch())
+							{
+								alignment = m.Groups[1].Value == "pard" ? @"\ql" : m.Value;
+							}
+							sb.Append("{" + alignment + @"\uc1\u57344?}");
 						}
 						row = new TableRow(table, 0);
 						table.Rows.rows.Add(row);

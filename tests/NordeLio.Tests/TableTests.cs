@@ -154,7 +154,7 @@ namespace NordeLio.Tests
 <Item><Name>Washer</Name><Qty>30</Qty></Item>
 <Staff><Who>Ann</Who><Role>Lead</Role></Staff>
 <Staff><Who>Bob</Who><Role>Help</Role></Staff></R>");
-				string template = d.File("items.tig", @"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\pard For <<Customer>>\par
+				string template = d.File("items.tig", @"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\pard\qc For <<Customer>>\par
 \trowd\cellx3000\cellx6000\pard\intbl Name\cell Qty\cell\row
 \trowd\cellx3000\cellx6000\pard\intbl <<Item.Name>>\cell <<Item.Qty>>\cell\row
 \pard Staff\par
@@ -173,6 +173,9 @@ namespace NordeLio.Tests
 				Assert.Equal(6, Regex.Matches(rtf, @"\\row\b").Count);
 				Assert.Matches(@"Washer\\cell\s*30\s*\\cell\\row", rtf);
 				Assert.Matches(@"\\pard\s*Staff\s*\\par\\trowd.*\s*Ann\\cell\s*Lead\s*\\cell\\row.*\s*Bob\\cell\s*Help\s*\\cell\\row\\pard\s*Done", rtf);
+				// The centred title stays centred, the table's first row keeps its own (left) alignment.
+				Assert.Matches(@"\\qc(\s*\\fs?\d+)*\s*For ACME", rtf);
+				Assert.Single(Regex.Matches(rtf, @"\\qc\b"));
 			}
 		}
 	}

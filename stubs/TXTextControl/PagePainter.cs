@@ -301,9 +301,9 @@ namespace TXTextControl
 
 		/// <summary>
 		/// The font and colour of each character of a box's text (and of its end), read from the
-		/// RTF that the box writes rather than by selecting each character (slow under Mono). The
-		/// writer gives each character once, in the order of the text (\par for a line break,
-		/// \' and the character's code in hexadecimal for one beyond ASCII), the font and size
+		/// RTF that the box writes rather than by selecting each character (slow under Mono). With
+		/// its text written anew (RtfText.WriteText) it gives each character once, in the order of
+		/// the text (\par for a line break, \'xx or \uN? for one beyond ASCII), the font and size
 		/// words, \b \i \ul \strike (0: off) and \cf, the colour table starting with the
 		/// colour of the first character.
 		/// </summary>
@@ -311,7 +311,7 @@ namespace TXTextControl
 		{
 			fonts = new Font[text.Length + 1];
 			colors = new Color[text.Length + 1];
-			string rtf = RtfText.EscapeBraces(box.Rtf);
+			string rtf = RtfText.WriteText(box.Rtf, text);
 			List<string> names = new List<string>();
 			foreach (Match m in Regex.Matches(TextControl.Group(rtf, @"{\fonttbl"), @"\\fcharset\d+ ([^;]*);")) names.Add(m.Groups[1].Value);
 			List<Color> table = new List<Color>();
@@ -352,10 +352,7 @@ namespace TXTextControl
 				}
 				else if (c == '\\' && i + 1 < rtf.Length)
 				{
-					// In a run holding \ { or }, the writer doubles the backslash of \' too.
-					if (rtf[i + 1] == '\\' && at < text.Length && text[at] != '\\') i++;
-					if (rtf[i + 1] == '\'' && at < text.Length) i += 1 + ((int)text[at]).ToString("X").Length;
-					else i++;
+					i += rtf[i + 1] == '\'' ? 3 : 1;
 				}
 				if (font == null)
 				{

@@ -212,6 +212,74 @@ namespace TXTextControl
 		}
 
 		/// <summary>
+		/// The writer's RTF with the characters of text (the box's text that it wrote) written
+		/// anew, each once, as Escape writes it. The writer gives a character beyond ASCII as \'
+		/// and its code in hexadecimal (four digits beyond Latin-1), and escapes backslashes and
+		/// braces in only a part of a run that holds one, as many characters long as the run's
+		/// text: a backslash may come doubled where it is none of the text (\\'FC for ü) and single
+		/// where it is; the text tells which. Where the two cannot be matched, only the braces
+		/// are escaped.
+		/// </summary>
+		internal static string WriteText(string rtf, string text)
+		{
+			const string generator = @"{\*\generator Mono RichTextBox;}";
+			int from = rtf.IndexOf(generator, StringComparison.Ordinal);
+			int close = rtf.LastIndexOf('}');
+			if (from < 0) return rtf;
+			StringBuilder sb = new StringBuilder(rtf, 0, from + generator.Length, rtf.Length + 64);
+			int at = 0;
+			for (int i = from + generator.Length; i < rtf.Length; i++)
+			{
+				char c = rtf[i], t = at < text.Length ? text[at] : '\0';
+				Match m = c == '\\' ? TextControl.ControlWord.Match(rtf, i) : Match.Empty;
+				if (m.Success && (t != '\\' || string.CompareOrdinal(text, at + 1, m.Value, 1, m.Length - 1) != 0))
+				{
+					sb.Append(m.Value);
+					i += m.Length - 1;
+					if (m.Groups[1].Value == "par") at++;
+					continue;
+				}
+				if (c == '\r' || c == '\n' || (i == close && at >= text.Length))
+				{
+					sb.Append(c);
+					continue;
+				}
+				int length = at < text.Length ? Written(rtf, i, t) : 0;
+				if (length == 0) return EscapeBraces(rtf);
+				sb.Append(Escape(t));
+				i += length - 1;
+				at++;
+			}
+			return sb.ToString();
+		}
+
+		/// <summary>
+		/// How many characters of the writer's RTF at i stand for the character c, or 0.
+		/// </summary>
+		static int Written(string rtf, int i, char c)
+		{
+			if (c > 127)
+			{
+				int j = string.CompareOrdinal(rtf, i, @"\\'", 0, 3) == 0 ? i + 3 : string.CompareOrdinal(rtf, i, @"\'", 0, 2) == 0 ? i + 2 : -1;
+				string hex = ((int)c).ToString("X");
+				return j >= 0 && string.Compare(rtf, j, hex, 0, hex.Length, StringComparison.OrdinalIgnoreCase) == 0 ? j + hex.Length - i : 0;
+			}
+			if (rtf[i] == '\\' && i + 1 < rtf.Length && rtf[i + 1] == c && (c == '\\' || c == '{' || c == '}')) return 2;
+			return rtf[i] == c ? 1 : 0;
+		}
+
+		/// <summary>
+		/// A character of text as RTF: one of Latin-1 as \'xx, one beyond it as \uN? (the reader
+		/// starts a new run at \uN?, and Mono draws a line of several runs and tabs askew).
+		/// </summary>
+		internal static string Escape(char c)
+		{
+			if (c == '\\' || c == '{' || c == '}') return "\\" + c;
+			if (c >= 160 && c <= 255) return @"\'" + ((int)c).ToString("x2");
+			return c > 127 ? @"\u" + (short)c + "?" : c.ToString();
+		}
+
+		/// <summary>
 		/// Drops the \par that ends the last paragraph, so that reading the RTF back does not add
 		/// an empty paragraph.
 		/// </summary>

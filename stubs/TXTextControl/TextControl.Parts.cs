@@ -519,11 +519,9 @@ namespace TXTextControl
 
 		static string Escape(char c)
 		{
-			if (c == '\\' || c == '{' || c == '}') return "\\" + c;
 			if (c == '\t') return @"\tab ";
 			if (c == ImageCollection.Placeholder) return "";
-			if (c > 127) return @"\u" + (short)c + "?";
-			return c.ToString();
+			return RtfText.Escape(c);
 		}
 
 		/// <summary>

@@ -255,12 +255,12 @@ namespace TXTextControl
 
 		/// <summary>
 		/// Puts the selection of the active part on the clipboard, as text and as RTF with its
-		/// braces escaped (RichTextBox's Copy leaves them bare) and without the \par that the
-		/// writer puts behind a selection that ends inside a paragraph.
+		/// text written anew (RtfText.WriteText; RichTextBox's Copy leaves braces bare) and without
+		/// the \par that the writer puts behind a selection that ends inside a paragraph.
 		/// </summary>
 		void CopyEscaped()
 		{
-			string rtf = RtfText.EscapeBraces(active.SelectedRtf);
+			string rtf = RtfText.WriteText(active.SelectedRtf, active.SelectedText);
 			DataObject data = new DataObject();
 			data.SetData(DataFormats.Rtf, active.SelectedText.EndsWith("\n", StringComparison.Ordinal) ? rtf : RtfText.DropLastPar(rtf));
 			data.SetData(DataFormats.UnicodeText, active.SelectedText);
@@ -409,7 +409,7 @@ namespace TXTextControl
 		/// </summary>
 		internal string GetRtf(Size size, PageMargins pageMargins)
 		{
-			string rtf = RtfText.EscapeBraces(body.Rtf);
+			string rtf = RtfText.WriteText(body.Rtf, body.Text);
 			rtf = RtfText.WriteAlignments(rtf, Alignments());
 			rtf = RtfText.DropLastPar(rtf);
 			rtf = WriteTables(rtf);

@@ -76,7 +76,7 @@ namespace NordeLio.Tests
 			{
 				d.Menu("newToolStripMenuItem_Click");
 				Assert.Equal("DORROTRA Report - <Untiteled>", d.Form.Text);
-				d.Text.Selection.Text = "Line one\nLine {two}\nEnd";
+				d.Text.Selection.Text = "Line one\nLine {two}\nEnd € 5° {ü} \\x";
 				// Two tables; rows added to the first leave the second in its place.
 				d.Text.Selection.Start = 20;
 				d.Text.Tables.Add(2, 2);
@@ -102,7 +102,7 @@ namespace NordeLio.Tests
 				d.Menu("newToolStripMenuItem_Click");
 				Assert.Equal("", d.BodyText);
 				d.Call("FileOpen", path);
-				Assert.Equal("Line one\na\t\n\t\n\t\nLine {two}\nx\t{b}\n\t\nEnd", d.BodyText);
+				Assert.Equal("Line one\na\t\n\t\n\t\nLine {two}\nx\t{b}\n\t\nEnd € 5° {ü} \\x", d.BodyText);
 				Table[] tables = d.Text.Tables.Cast<Table>().ToArray();
 				Assert.Equal(new[] { 3, 2 }, tables.Select(x => x.Rows.Count));
 				Assert.Equal("{b}", tables[1].Cells.GetItem(1, 2).Text);

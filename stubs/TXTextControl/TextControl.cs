@@ -122,7 +122,7 @@ namespace TXTextControl
 		public Size PageSize
 		{
 			get { return pageSize; }
-			set { pageSize = value; PerformLayout(); }
+			set { pageSize = value; pages = 0; PerformLayout(); ShowStatus(); }
 		}
 
 		/// <summary>
@@ -131,7 +131,7 @@ namespace TXTextControl
 		public PageMargins PageMargins
 		{
 			get { return margins; }
-			set { margins = value ?? DefaultMargins; PerformLayout(); }
+			set { margins = value ?? DefaultMargins; pages = 0; PerformLayout(); ShowStatus(); }
 		}
 
 		/// <summary>

@@ -199,15 +199,20 @@ namespace NordeLio.Tests
 			// The printer of the test machine is CUPS' PDF printer; cups-pdf writes to ~/PDF.
 			string pdfs = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "PDF");
 			DateTime start = DateTime.Now.AddSeconds(-1);
+			string status;
 			using (FormDriver d = new FormDriver())
 			{
 				// Landscape, two images and a table of 90 rows 0.3 inch high: several pages.
 				string rows = string.Concat(Enumerable.Range(1, 90).Select(i => "<Row><No>" + i + "</No><Name>Item " + i + "</Name></Row>"));
 				string data = FormDriver.Data.Replace("</Report>", "<Logo>.png" + PngBase64(20, 10) + "</Logo>" + rows + "</Report>");
+				// As at the program's start: the window exists (Pages is kept while a message is handled), the status bar is set.
+				Assert.NotEqual(IntPtr.Zero, d.Text.Handle);
+				d.Call("Form1_Load", d.Form, EventArgs.Empty);
 				Report(d, data, @"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\paperw16838\paperh11906\landscape{\footer \pard Page <<PAGENR>> of <<PAGES>>\par}\pard Customer: <<Customer.Name>> <<Logo,80,40>>\par\pard\li1440\tx2880 Indented\tab Tabbed\par
 \trowd\trrh600\cellx1500\cellx6000\pard\intbl No\cell Name\cell\row
 \trowd\trrh432\cellx1500\cellx6000\pard\intbl <<Row.No>>\cell <<Row.Name>>\cell\row
 \pard <<Logo,100,50>>\par}");
+				status = d.Get<TXTextControl.StatusBar>("statusBar1").Text;
 				// A selection over several lines comes back as it was after the layout read the alignments.
 				d.Text.Selection.Start = 5;
 				d.Text.Selection.Length = 60;
@@ -229,6 +234,8 @@ namespace NordeLio.Tests
 			Assert.Contains("Customer: ACME Ltd.", text);
 			int pages = Regex.Matches(bbox, "<page ").Count;
 			Assert.Equal(Enumerable.Range(1, pages).Select(i => "Page " + i + " of " + pages), Regex.Matches(text, @"Page \d+ of \d+").Cast<Match>().Select(m => m.Value));
+			// The status bar had the total of the reopened report's own page size and margins.
+			Assert.StartsWith("Page 1 of " + pages + " ", status);
 			// Cells stand at their column (1500 twips = 75 pt from the first); the first row is 600 twips high.
 			ILookup<string, PointF> at = Regex.Matches(bbox, @"xMin=""([\d.]+)"" yMin=""([\d.]+)""[^>]*>([^<]*)<").Cast<Match>()
 				.ToLookup(m => m.Groups[3].Value, m => new PointF(float.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture), float.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture)));

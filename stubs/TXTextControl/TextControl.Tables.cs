@@ -369,7 +369,7 @@ namespace TXTextControl
 			}
 			copiedRows = text.Substring(b[first], Math.Min(b[last + 1], text.Length) - b[first]);
 			if (!copiedRows.EndsWith("\n", StringComparison.Ordinal)) copiedRows += "\n";
-			copiedRowsRtf = RtfText.EscapeBraces(body.SelectedRtf);
+			copiedRowsRtf = RtfText.WriteText(body.SelectedRtf, body.SelectedText);
 			copiedRowFormats = t.Rows.rows.GetRange(first, last - first + 1).ConvertAll(r => r.Copy(t));
 			copy();
 			copiedClipboard = ClipboardText();

@@ -324,9 +324,8 @@ namespace TXTextControl
 			FontStyle style = box.Font.Style;
 			Color color = table.Count > 0 ? table[0] : box.ForeColor;
 			Font font = null;
-			const string generator = @"{\*\generator Mono RichTextBox;}";
-			int i = rtf.IndexOf(generator, StringComparison.Ordinal), at = 0;
-			for (i = i < 0 ? rtf.Length : i + generator.Length; i < rtf.Length && at <= text.Length; i++)
+			int i = rtf.IndexOf(RtfText.Generator, StringComparison.Ordinal), at = 0;
+			for (i = i < 0 ? rtf.Length : i + RtfText.Generator.Length; i < rtf.Length && at <= text.Length; i++)
 			{
 				char c = rtf[i];
 				if (c == '\r' || c == '\n' || c == '{' || c == '}') continue;

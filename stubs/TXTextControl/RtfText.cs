@@ -21,6 +21,11 @@ namespace TXTextControl
 		/// </summary>
 		internal static readonly Encoding Bytes = Encoding.GetEncoding(28591);
 
+		/// <summary>
+		/// The group the writer puts before the text; after it come no groups of its own.
+		/// </summary>
+		internal const string Generator = @"{\*\generator Mono RichTextBox;}";
+
 		static int? Twips(string rtf, string word)
 		{
 			Match m = Regex.Match(rtf, @"\\" + word + @"(-?\d+)");
@@ -192,12 +197,11 @@ namespace TXTextControl
 		/// </summary>
 		internal static string EscapeBraces(string rtf)
 		{
-			const string generator = @"{\*\generator Mono RichTextBox;}";
-			int from = rtf.IndexOf(generator, StringComparison.Ordinal);
+			int from = rtf.IndexOf(Generator, StringComparison.Ordinal);
 			int close = rtf.LastIndexOf('}');
 			if (from < 0) return rtf;
-			StringBuilder sb = new StringBuilder(rtf.Substring(0, from + generator.Length));
-			for (int i = from + generator.Length; i < rtf.Length; i++)
+			StringBuilder sb = new StringBuilder(rtf.Substring(0, from + Generator.Length));
+			for (int i = from + Generator.Length; i < rtf.Length; i++)
 			{
 				char c = rtf[i];
 				if (c == '\\' && i + 1 < rtf.Length && (rtf[i + 1] == '\\' || rtf[i + 1] == '{' || rtf[i + 1] == '}'))
@@ -222,13 +226,12 @@ namespace TXTextControl
 		/// </summary>
 		internal static string WriteText(string rtf, string text)
 		{
-			const string generator = @"{\*\generator Mono RichTextBox;}";
-			int from = rtf.IndexOf(generator, StringComparison.Ordinal);
+			int from = rtf.IndexOf(Generator, StringComparison.Ordinal);
 			int close = rtf.LastIndexOf('}');
 			if (from < 0) return rtf;
-			StringBuilder sb = new StringBuilder(rtf, 0, from + generator.Length, rtf.Length + 64);
+			StringBuilder sb = new StringBuilder(rtf, 0, from + Generator.Length, rtf.Length + 64);
 			int at = 0;
-			for (int i = from + generator.Length; i < rtf.Length; i++)
+			for (int i = from + Generator.Length; i < rtf.Length; i++)
 			{
 				char c = rtf[i], t = at < text.Length ? text[at] : '\0';
 				Match m = c == '\\' ? TextControl.ControlWord.Match(rtf, i) : Match.Empty;

@@ -208,8 +208,8 @@ namespace Beveled
                     }
                     foreach (Arc2d arc in ribbon.Top)
                     {
-                        points.Add(MagnetoPoint(arc.Start, ribbon.Bottom, TopY));
-                        points.Add(MagnetoPoint(arc.MidPoint, ribbon.Bottom, TopY));
+                        points.Add(MagnetoPoint(arc.Start, ribbon.Top, TopY));
+                        points.Add(MagnetoPoint(arc.MidPoint, ribbon.Top, TopY));
                     }
                 }
                 magnetoPoints = points;

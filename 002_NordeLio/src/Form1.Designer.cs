@@ -1778,6 +1778,7 @@ namespace NordeLio
 			if (!SaveFile(filename))
 			{
 				MessageBox.Show("Unable to save file", "DORROTRA Report");
+				return false;
 			}
 			return true;
 		}

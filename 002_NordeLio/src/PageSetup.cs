@@ -48,8 +48,11 @@ namespace NordeLio
 			double Ratio = 1440.0 / 25.4;
 
 			// set paper format 
-			this.pageControl.Width = (int)(pageMargins.Left + pageMargins.Right);
-			this.pageControl.Height = (int)(pageMargins.Top + pageMargins.Bottom);
+			if(pageMargins != null)
+			{
+				this.pageControl.Width = (int)(pageMargins.Left + pageMargins.Right);
+				this.pageControl.Height = (int)(pageMargins.Top + pageMargins.Bottom);
+			}
 		}
 
 		/// <summary>
@@ -229,6 +232,10 @@ namespace NordeLio
 
 			// adjust preview
 			adjustPreview();
+
+			this.comboBoxPapperFormat.SelectedIndexChanged += new System.EventHandler(this.comboBoxPapperFormat_SelectedIndexChanged);
+			this.radioButtonLandscape.CheckedChanged += new System.EventHandler(this.radioButtonLandscape_CheckedChanged);
+			this.radioButtonPortrait.CheckedChanged += new System.EventHandler(this.radioButtonPortrait_CheckedChanged);
 
 			// show the page set dialog box
 			if(ShowDialog() == DialogResult.OK)
@@ -681,6 +688,7 @@ namespace NordeLio
 			{
 				MessageBox.Show(ex.Message);
 			}
+			this.DialogResult = DialogResult.OK;
 		}
 
 		private void cancelButton_Click(object sender, EventArgs e)

@@ -30,7 +30,7 @@ namespace NordeLio
         private RadioButton rbRightPages;
         /// <summary>
         /// Decides which sections deleteHeaderFooter may remove. It starts as AllPages and OK
-        /// resets it before any removal.
+        /// sets it to the chosen header or footer before any removal.
         /// </summary>
         HeaderFooterType headerFooterType;
 
@@ -288,24 +288,23 @@ namespace NordeLio
         }
         #endregion
         /// <summary>
-        /// Removes type only if its enum name shares the word Header or Footer with
-        /// headerFooterType's name. NoHeaderOrFooter contains Header, so after OK only types whose
-        /// names contain Header qualify.
+        /// Removes the header of page kind type when headerFooterType names a header, else its
+        /// footer, when one exists.
         /// </summary>
         private void deleteHeaderFooter(HeaderFooterType type)
         {
             if (headerFooterType.ToString().Contains("Header"))
             {
-                if (type.ToString().Contains("Header"))
+                if (tx.HeadersAndFooters.GetItem(type | HeaderFooterType.Header) != null)
                 {
-                    tx.HeadersAndFooters.Remove(type);
+                    tx.HeadersAndFooters.Remove(type | HeaderFooterType.Header);
                 }
             }
             else
             {
-                if (type.ToString().Contains("Footer"))
+                if (tx.HeadersAndFooters.GetItem(type | HeaderFooterType.Footer) != null)
                 {
-                    tx.HeadersAndFooters.Remove(type);
+                    tx.HeadersAndFooters.Remove(type | HeaderFooterType.Footer);
                 }
             }
 
@@ -389,9 +388,6 @@ namespace NordeLio
 
         private void okButton_Click(object sender, System.EventArgs e)
         {
-            // Reset first, so deleteHeaderFooter takes its header branch for every call below.
-            headerFooterType = HeaderFooterType.NoHeaderOrFooter;
-
             // Header and footer flags come from the type buttons. With neither checked, type stays
             // NoHeaderOrFooter.
             HeaderFooterType type = HeaderFooterType.NoHeaderOrFooter;
@@ -401,6 +397,9 @@ namespace NordeLio
 
             if (this.radioButtonFooter.Checked)
                 type |= HeaderFooterType.Footer;
+
+            // deleteHeaderFooter removes only the part that is chosen here.
+            headerFooterType = type;
 
             try
             {

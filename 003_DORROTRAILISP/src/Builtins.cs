@@ -736,7 +736,7 @@ namespace DORROTRA.ILISP
 			L.CheckArgSentinel(args);
 
 			Cons list = arg as Cons;
-			if (list == null)
+			if (list == null && arg != null)
 				Errors.BadArgumentType(L, arg);
 
 			//item is (any . any)
@@ -1336,7 +1336,7 @@ namespace DORROTRA.ILISP
 
 			L.CheckArgSentinel(args);
 
-			while (cons.Cdr != null)
+			while (cons.Cdr is Cons)
 				cons = cons.Cdr as Cons;
 			if (cons == null)
 				return null;
@@ -1905,7 +1905,7 @@ namespace DORROTRA.ILISP
 
 			Cons origList = null;
 			Cons cons = arg as Cons;
-			if (cons == null)
+			if (cons == null && arg != null)
 				Errors.BadArgumentType(L, arg);
 
 			while (cons != null)
@@ -2015,7 +2015,7 @@ namespace DORROTRA.ILISP
 			L.CheckArgSentinel(args);
 
 			Cons cons = list as Cons;
-			if (cons == null)
+			if (cons == null && list != null)
 				Errors.BadArgumentType(L, list);
 			Cons origList = null;
 			Cons lastNode = null;
@@ -2110,7 +2110,7 @@ namespace DORROTRA.ILISP
 			L.GetStringArg(ref args, ref str);
 			L.GetStringArg(ref args, ref pattern);
 
-			pattern = pattern.Replace("`'", "£££###!!!¤¤¤");
+			pattern = pattern.Replace("`,", "£££###!!!¤¤¤");
 			string[] patterns = pattern.Split(',');
 			for (int i = 0; i < patterns.Length; i++)
 			{

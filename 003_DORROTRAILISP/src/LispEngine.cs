@@ -11,6 +11,8 @@ namespace DORROTRA.ILISP {
     /// </summary>
     public class LispEngine {
         internal Dictionary<string,object> SymbolTable = new Dictionary<string,object> ();
+        // Set while the *ERROR* handler runs, so an error inside it is thrown, not handled again.
+        internal bool InErrorHandler;
         public LispTextOutDelegate StdOutCallback = null;
         static List<object> LispBuiltins;
 
@@ -232,14 +234,16 @@ namespace DORROTRA.ILISP {
             Cons code = lf.Code;
             object res=null;
 
-            while (TryGetArg(ref code, ref res, true)) ;
-
-            // This restore is skipped when the body throws, so an error leaves the parameters
-            // bound to the call's values.
-            if (save!=null) {
-                i=0;
-                foreach (string argname in lf.ArgNames) {  
-                    SymbolTable[argname] = save[i++];
+            try {
+                while (TryGetArg(ref code, ref res, true)) ;
+            } finally {
+                // This restore also runs when the body throws, so an error does not leave the
+                // parameters bound to the call's values.
+                if (save!=null) {
+                    i=0;
+                    foreach (string argname in lf.ArgNames) {  
+                        SymbolTable[argname] = save[i++];
+                    }
                 }
             }
 
@@ -407,9 +411,14 @@ namespace DORROTRA.ILISP {
             // exception is always thrown, so every Errors method never returns normally. A failing
             // handler throws its own error instead.
             object onError = L[@"*ERROR*"];
-            if (onError!=null) {
+            if (onError!=null && !L.InErrorHandler) {
                 Cons lispExpr = new Cons(onError, new Cons(msg));
-                L.Eval(lispExpr);
+                L.InErrorHandler = true;
+                try {
+                    L.Eval(lispExpr);
+                } finally {
+                    L.InErrorHandler = false;
+                }
             }
             throw new Exception (msg);
         }

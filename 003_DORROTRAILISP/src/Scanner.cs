@@ -146,6 +146,7 @@ namespace DORROTRA.ILISP {
         public object Read (string str) {
             source = str;
             readpos = 0;
+            SkipWhities();
             return ScanAtom();
         }
 

@@ -160,7 +160,9 @@ namespace DALVEREX.Telnora
 		/// <returns>The hash code for this angle.</returns>
 		public override int GetHashCode()
 		{
-			return (radians.GetHashCode());
+			// Equals uses a tolerance, so angles that compare equal may differ in value; only a
+			// constant hash stays consistent with it.
+			return 0;
 		}
 
 		/// <summary>

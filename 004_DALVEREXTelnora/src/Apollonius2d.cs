@@ -390,7 +390,7 @@ namespace DALVEREX.Telnora {
 				double A = g;
 				double B = h;
 				double C = -k;
-				double X = Math.Abs(N/Math.Sqrt(dn*dn+M*M)-C/Math.Sqrt(A*A+B*B))/2.0;
+				double X = Math.Abs(N/Math.Sqrt(dn*dn+M*M)-Math.Sign(dn*A+M*B)*C/Math.Sqrt(A*A+B*B))/2.0;
 				double dist1 = Math.Abs(dn*x1+M*y1+N)/Math.Sqrt(dn*dn+M*M);
 				double dist2 = Math.Abs(A*x1+B*y1+C)/Math.Sqrt(A*A+B*B);
 				if ((dist1 > 2.0*X || dist2 > 2.0*X) && dist1 > r1 && dist2 > r1)
@@ -545,7 +545,7 @@ namespace DALVEREX.Telnora {
 			b1 = m+p;
 			c1 = -q-n;
 			k = a1*b2-a2*b1;
-			if (k != 0.0) {
+			if (!Calc.Equals(k,0.0)) {
 				x[numSol] = (c1*b2-c2*b1)/k;
 				y[numSol] = (a1*c2-a2*c1)/k;
 				r[numSol] = new Line2d(l1x1,l1y1,l1x2,l1y2).Distance(new Point2d(x[numSol],y[numSol]));
@@ -677,7 +677,7 @@ namespace DALVEREX.Telnora {
 				double n1 = N/Math.Sqrt(dn*dn+M*M);
 				double c1 = C/Math.Sqrt(A*A+B*B);
 				// With parallel lines every circle has radius X.
-				double X = (Math.Abs(c1)-Math.Abs(n1))/2.0;
+				double X = Math.Abs(n1-Math.Sign(dn*A+M*B)*c1)/2.0;
 				double dist1 = Math.Abs(dn*x1+M*y1+N)/Math.Sqrt(dn*dn+M*M);
 				double dist2 = Math.Abs(A*x1+B*y1+C)/Math.Sqrt(A*A+B*B);
 				// No circles are returned when the point is more than 2X from either line.

@@ -55,10 +55,10 @@ public class BNode: IComparable {
 			return 1;
 		if (! addnode && b.addnode)
 			return -1;
-		// Two remove events at one point report -1 both ways, so their relative order is left to
+		// Two remove events at one point compare equal, so their relative order is left to
 		// the sort.
 		if (! addnode && ! b.addnode)
-			return -1;
+			return 0;
 
 		// Compares x at the middle height of the shorter edge, where both edges span that y.
 		double y = (b.top.y + b.bot.y) / 2;

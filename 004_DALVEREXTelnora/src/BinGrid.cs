@@ -343,8 +343,8 @@ namespace DALVEREX.Telnora
 			int hbest = -1;
 			int hbestw = -1;
 			int hbesth = -1;
-			// Starting at j=1 means a single-row rectangle (height 1) is never recorded here.
-			for (int j = 1; j < h; j++)
+			// Starting at j=0 means a single-row rectangle (height 1) is recorded here too.
+			for (int j = 0; j < h; j++)
 			{
 				// Move down
 				w = Math.Min(w, GetX(x, y - j));
@@ -395,7 +395,7 @@ namespace DALVEREX.Telnora
 				currsid = 1;
 			else currsid = 0;							// Size 1
 
-			for (int j = 1; j < h; j++)
+			for (int j = 0; j < h; j++)
 			{
 				// Move down
 				w = Math.Min(w, GetX(x, y - j));

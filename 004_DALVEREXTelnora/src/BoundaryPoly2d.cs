@@ -322,6 +322,9 @@ namespace DALVEREX.Telnora {
         public Region2d Compute(Point2d pos, BPolyProgressDelegate progress, bool findislands) {
             // The grid is rebuilt on every call, so any cell lists from an earlier Compute are
             // dropped.
+            box = new Extents2d();
+            int baseCount = arcs.Count;
+            try {
             int x, y;
             // Fill it up.  We got to save this allocation and it might be re-executed from scratch
             // pointlessly.  Perhaps save it in an archive for later...?
@@ -336,8 +339,7 @@ namespace DALVEREX.Telnora {
             for (; cnt < arcs.Count; cnt++) {
                 db = arcs[cnt].Extents;
                 db.Offset(OCCTOL * 10);
-                // box is only appended to and is never reset, so arcs from an earlier call keep
-                // enlarging it.
+                // box is reset at the start of each call and grows to cover every arc.
                 box.Append(db);
             }
             // Padding keeps arcs that sit on the outer edge from flooring to index gs in
@@ -622,6 +624,11 @@ namespace DALVEREX.Telnora {
                 }
             }
             return rgn;
+            }
+            finally {
+                // Arcs added while computing are dropped so the next call sees only the boundaries.
+                arcs.RemoveRange(baseCount, arcs.Count - baseCount);
+            }
         }
 
     }

@@ -409,7 +409,7 @@ namespace DALVEREX.Telnora
                         x += dx;
                         if (Math.Abs(dx / x) < epsr)
                         {
-                            it--;
+                            break;
                         }
                     }
                     else if (it == 1)
@@ -1379,6 +1379,7 @@ namespace DALVEREX.Telnora
             }
 
             //create the result
+            if (index < 0) index = 0;
             Line2d align = new Line2d(hull[index], hull[(index + 1) % hull.Count]);
             boxdimx = align.Length * (maxpar - minpar);
             double angle = align.Angle;

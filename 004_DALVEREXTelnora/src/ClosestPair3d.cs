@@ -73,13 +73,13 @@ namespace DALVEREX.Telnora
             {
                 // No closest parameters; test the endpoints.
                 Point3d temp = seg2.ClosestPoint( seg1.Start );
-                double closestDist = seg1.Distance( temp );
+                double closestDist = seg1.Start.Distance( temp );
                 
                 s1 = new Point3d(seg1.Start);
                 s2 = temp;
 
                 temp = seg2.ClosestPoint( seg1.End );
-                double temp2 = seg1.Distance(temp);
+                double temp2 = seg1.End.Distance(temp);
                 if (temp2 < closestDist)
                 {
                     closestDist = temp2;
@@ -88,7 +88,7 @@ namespace DALVEREX.Telnora
                 }
 
                 temp = seg1.ClosestPoint(seg2.Start);
-                temp2 = seg2.Distance( temp );
+                temp2 = seg2.Start.Distance( temp );
                 if (temp2 < closestDist)
                 {
                     closestDist = temp2;
@@ -96,7 +96,7 @@ namespace DALVEREX.Telnora
                     s2 = new Point3d( seg2.Start );
                 }
                 temp = seg1.ClosestPoint( seg2.End );
-                temp2 = seg2.Distance( temp );
+                temp2 = seg2.End.Distance( temp );
                 if (temp2 < closestDist)
                 {
                     closestDist = temp2;

@@ -172,15 +172,13 @@ namespace DALVEREX.Telnora
                 if (a == 0.0 && b == 0.0 && d == 0.0)
                     return null;
 
-                // When the 2x2 part is singular and consistent, the formula with the other
-                // determinant is used; for a parabola-like form det2 is then zero as well.
-                if (a * c * 4 == b * b && a * e * 2 == b * d)
+                // When the 2x2 part is singular and consistent, the centers form a line and one
+                // point on that line is returned. With a zero, b is zero too and d is not, so the
+                // equations are inconsistent (a parabola) and the else branch applies.
+                if (a != 0.0 && a * c * 4 == b * b && a * e * 2 == b * d)
                 {
                     // non-unique solution
-                    double det2 = a * e * 2 - b * d;
-                    return new Point2d(
-                        (b * f * 2 - e * d) / det2,
-                        (d * d - a * f * 4) / det2);
+                    return new Point2d(-d / (a * 2), 0);
                 }
                 else
                 {
@@ -224,6 +222,8 @@ namespace DALVEREX.Telnora
             }
             else if (Calc.IsZero(y1))
                 l = new Line2d(z1 / x1, -100, z1 / x1, 100);
+            else if (Calc.IsZero(z1))
+                l = new Line2d(0, 0, y1, -x1);
             else
                 l = new Line2d(z1 / x1, 0, 0, z1 / y1);
 

@@ -958,7 +958,7 @@ namespace DALVEREX.Telnora
             for (int i = 0; i < iNumberOfElements; ++i)
             {
                 centersList.Add(new Point2d(-centersList[i].x, -centersList[i].y));
-                pts.Add(new Point2d(-pts[i].x, -pts[i].y));
+                pts.Add(new Point2d(-pts[i + 1].x, -pts[i + 1].y));
                 radiusList.Add(radiusList[i]);
             }
 

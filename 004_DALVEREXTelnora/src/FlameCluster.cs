@@ -72,7 +72,7 @@ public class FlameCluster {
 			// Ratios above 1 mean this point is denser than that neighbour. A support point is at
 			// least as dense as all its neighbours.
 			double minfi = fpt.Density / fpt.knn[0].First.Density;
-			for (int i = 1; i < kk; i++) {
+			for (int i = 0; i < kk; i++) {
 				double d = fpt.Density / fpt.knn[i].First.Density;
 				if (d >  maxfi)
 					maxfi = d;

@@ -210,7 +210,7 @@ namespace DALVEREX.Telnora
             // just take the visited edges(not closed)
             while (f != null)
             {
-                if (ReferenceEquals(o.Start, o.End))
+                if (o.Start.SquaredDistance(o.End) == 0)
                 {
                     break;
                 }

@@ -155,8 +155,8 @@ namespace DALVEREX.Telnora
             double tx;
             double ty;
             // Example: x1 = 2.3 and x2 = 4.8 give dx = 2.5, tx = 0.7 / 2.5 = 0.28 and dtx = 0.4.
-            if (dx > 0) tx = Math.Abs((Math.Ceiling(x1) - x1) / dx); else tx = Math.Abs((x1 - Math.Floor(x1)) / dx);
-            if (dy > 0) ty = Math.Abs((Math.Ceiling(y1) - y1) / dy); else ty = Math.Abs((y1 - Math.Floor(y1)) / dy);
+            if (dx > 0) tx = Math.Abs((Math.Ceiling(x1) - x1) / dx); else if (dx < 0) tx = Math.Abs((x1 - Math.Floor(x1)) / dx); else tx = dtx;
+            if (dy > 0) ty = Math.Abs((Math.Ceiling(y1) - y1) / dy); else if (dy < 0) ty = Math.Abs((y1 - Math.Floor(y1)) / dy); else ty = dty;
 
             // A start lying exactly on a boundary would give t = 0. Moving on to the following
             // boundary keeps the loop from spending a step on a zero-length crossing.
@@ -165,9 +165,9 @@ namespace DALVEREX.Telnora
             
             // The start cell is taken halfway to the first crossing, so a start on a boundary
             // picks the cell the line moves into. Example: x1 = 3.0 with dx = -2 gives tx = 0.5
-            // and x = (int)2.5 = 2.
-            int x = (int)(x1 + (dx * ((tx) * 0.5)));
-            int y = (int)(y1 + (dy * ((ty) * 0.5)));
+            // and x = Floor(2.5) = 2.
+            int x = (int)Math.Floor(dx == 0 ? x1 : x1 + (dx * ((tx) * 0.5)));
+            int y = (int)Math.Floor(dy == 0 ? y1 : y1 + (dy * ((ty) * 0.5)));
 
             // Iterate over the cells
             while (true)

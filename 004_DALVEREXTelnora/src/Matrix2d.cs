@@ -242,8 +242,12 @@ namespace DALVEREX.Telnora
 		public Vector2d Eigenvector(double l)
 		{
 			Vector2d v = new Vector2d(
-				m00-l-m01,
-				-m10-m11+l);
+				m01,
+				l-m00);
+			Vector2d w = new Vector2d(
+				l-m11,
+				m10);
+			if (w.Length > v.Length) v = w;
 			v.Normalize();
 
 			return v;

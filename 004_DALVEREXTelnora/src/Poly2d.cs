@@ -1012,8 +1012,8 @@ namespace DALVEREX.Telnora
                 return false;
 
             // Check ceter points
-            Point2d c1 = Centroid;
-            Point2d c2 = pl.Centroid;
+            Point2d c1 = new Point2d (Centroid);
+            Point2d c2 = new Point2d (pl.Centroid);
 
             c1.x -= ext1.Left; c1.y -= ext1.Bottom;
             c2.x -= ext2.Left; c2.y -= ext2.Bottom;
@@ -2039,9 +2039,9 @@ namespace DALVEREX.Telnora
 
             // Clip left
             Point2d last = op.Last;
-            // Runs to NodeCount so the wrapping indexer also checks the closing edge from the last
-            // node to the first.
-            for (int i = 0; i <= op.NodeCount; ++i) {
+            // The previous node starts as the last node, so the first step checks the closing edge
+            // from the last node to the first.
+            for (int i = 0; i < op.NodeCount; ++i) {
                 bool to_act = last.x <= left;
                 Point2d x = op[i];
                 if ((x.x > left && to_act) ||                   // Last to the left and x to the right
@@ -2057,7 +2057,7 @@ namespace DALVEREX.Telnora
             if (op.NodeCount <= 0)
                 return false;
             last = op.Last;
-            for (int i = 0; i <= op.NodeCount; ++i) {
+            for (int i = 0; i < op.NodeCount; ++i) {
                 bool to_act = last.x > right;
                 Point2d x = op[i];
                 if ((x.x <= right && to_act) ||                 // Last to the right and x to the left
@@ -2073,7 +2073,7 @@ namespace DALVEREX.Telnora
             if (op.NodeCount <= 0)
                 return false;
             last = op.Last;
-            for (int i = 0; i <= op.NodeCount; ++i) {
+            for (int i = 0; i < op.NodeCount; ++i) {
                 bool to_act = last.y <= bottom;
                 Point2d x = op[i];
                 if ((x.y > bottom && to_act) ||                 // Last to bottom and x to top
@@ -2089,7 +2089,7 @@ namespace DALVEREX.Telnora
             if (op.NodeCount <= 0)
                 return false;
             last = op.Last;
-            for (int i = 0; i <= op.NodeCount; ++i) {
+            for (int i = 0; i < op.NodeCount; ++i) {
                 bool to_act = last.y > top;
                 Point2d x = op[i];
                 if ((x.y <= top && to_act) ||                   // Last to top and x to bottom

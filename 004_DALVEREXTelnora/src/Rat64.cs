@@ -37,7 +37,7 @@ namespace DALVEREX.Telnora
         public static implicit operator Rat64(double d)
         {
             // useful for input
-            return new Rat64((BigInt)((long)(d * 10000)), (BigInt)10000);
+            return new Rat64((BigInt)((long)Math.Round(d * 10000)), (BigInt)10000);
         }
         public int Sign
         {

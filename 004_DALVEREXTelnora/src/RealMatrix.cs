@@ -192,7 +192,8 @@ namespace DALVEREX.Telnora
 
         public double[] Solve(double[] v)
         {
-            return LUDecompose().LUSubstitute(v);
+            RealMatrix lu = LUDecompose();
+            return lu == null ? null : lu.LUSubstitute(v);
         }
     }
 }

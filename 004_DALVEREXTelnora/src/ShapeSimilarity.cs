@@ -286,9 +286,9 @@ namespace DALVEREX.Telnora
         #region Data
         private List<EventRec> _evt;
         /// <summary>
-        /// This is static while _evt belongs to the instance, so concurrent calls share the count.
+        /// Number of events held in _evt; it belongs to the instance, like _evt.
         /// </summary>
-        private static int _nEvents = 0;
+        private int _nEvents = 0;
         #endregion
 
         #region Public Functions

@@ -182,7 +182,7 @@ namespace DALVEREX.Telnora
             {
                 // Step off the sentinels so comparisons only meet data nodes.
                 if (n == head) n = n.NextArray[i];
-                if (n == tail) n = n.PrevArray[i];
+                if (n == tail) n = n.PrevArray[i + 1];
                 while (n != tail)
                 {
                     int cmp = comp(val, n.Data);

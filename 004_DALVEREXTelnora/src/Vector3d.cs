@@ -229,12 +229,12 @@ namespace DALVEREX.Telnora
 
         public static Vector3d operator -(double scale, Vector3d v)
         {
-            return new Vector3d(v.x - scale, v.y - scale, v.z - scale);
+            return new Vector3d(scale - v.x, scale - v.y, scale - v.z);
         }
 
         public static Vector3d operator -(Vector3d v, double scale)
         {
-            return scale - v;
+            return new Vector3d(v.x - scale, v.y - scale, v.z - scale);
         }
 
         public static Vector3d operator -(Vector3d v1, Vector3d v2)
@@ -249,12 +249,12 @@ namespace DALVEREX.Telnora
 
         public static Vector3d operator /(double scale, Vector3d v)
         {
-            return new Vector3d(v.x / scale, v.y / scale, v.z / scale);
+            return new Vector3d(scale / v.x, scale / v.y, scale / v.z);
         }
 
         public static Vector3d operator /(Vector3d v, double scale)
         {
-            return scale / v;
+            return new Vector3d(v.x / scale, v.y / scale, v.z / scale);
         }
 
         public static Vector3d operator /(Vector3d v1, Vector3d v2)
@@ -267,11 +267,13 @@ namespace DALVEREX.Telnora
         /// </summary>
         public static bool operator ==(Vector3d v1, Vector3d v2)
         {
+            if (ReferenceEquals(v1, null) || ReferenceEquals(v2, null)) return ReferenceEquals(v1, v2);
             return v1.x == v2.x && v1.y == v2.y && v1.z == v2.z;
         }
 
         public static bool operator !=(Vector3d v1, Vector3d v2)
         {
+            if (ReferenceEquals(v1, null) || ReferenceEquals(v2, null)) return !ReferenceEquals(v1, v2);
             return v1.x != v2.x || v1.y != v2.y || v1.z != v2.z;
         }
 

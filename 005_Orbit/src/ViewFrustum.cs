@@ -81,9 +81,9 @@ namespace Orbit {
 
         private DALVEREX.Telnora.Angle FovX {
             get {
-                // fovx/fovy=Width/Height;
-                // fovx=Width/Height*fovy;
-                DALVEREX.Telnora.Angle FovX = (double)ViewportWidth * FovY / (double)ViewportHeight;
+                // tan(fovx/2)/tan(fovy/2)=Width/Height;
+                // fovx=2*atan(Width/Height*tan(fovy/2));
+                DALVEREX.Telnora.Angle FovX = DALVEREX.Telnora.Angle.Radians(2.0 * Math.Atan((double)ViewportWidth * Math.Tan(FovY.InRadians / 2.0) / (double)ViewportHeight));
                 return FovX;
             }
         }

@@ -562,6 +562,13 @@ namespace PSN
 
         internal static void currentfont(ExecutionContext ps)
         {
+            if (ps.GraphicState.FontDecoder == null)
+            {
+                // With no font set, the default face from findfont is pushed.
+                ps.PushOp(new TName("Helvetica", true));
+                findfont(ps);
+                return;
+            }
             ps.PushOp(ps.GraphicState.FontDecoder.Font);
         }
 

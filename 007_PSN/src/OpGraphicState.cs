@@ -164,6 +164,10 @@ namespace PSN {
 
             ps.PushOp(new TReal(10));
             setmiterlimit(ps);
+
+            ps.PushOp(new TArray(ps.CurrentMemory, 0, true));
+            ps.PushOp(new TReal(0));
+            setdash(ps);
         }
 
         // Cap == 0 -> No line cap
@@ -528,7 +532,6 @@ namespace PSN {
             ps.GraphicState.device.PageDone();
             // Unlike showpage, the device is not cleared, so the marks carry over to the next
             // page.
-            OpGraphicState.initgraphics(ps);
         }
 
         internal static void nulldevice(

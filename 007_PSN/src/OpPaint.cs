@@ -68,8 +68,8 @@ namespace PSN
                 default:
                     throw new Stop(PostScriptError.rangecheck, "image => invalid / unsupported bit depth");
             }
-            // Rows are not padded to a byte boundary here: the bit position carries across rows.
-            // For width 3 at 1 bit, row two starts at bit 3 of byte 0.
+            // Rows are padded to a byte boundary by the caller, which moves to the next byte at
+            // the end of each row. For width 3 at 1 bit, row two starts at bit 0 of byte 1.
             bitpos = bitpos + bps;
             while (bitpos >= 8)
             {
@@ -81,7 +81,7 @@ namespace PSN
 
         /// <summary>
         /// Calls the procedure again and again until enough bytes are gathered. Bytes beyond the
-        /// count are dropped, so an empty string returned each time never ends the loop.
+        /// count are dropped; an empty string ends the data early and the rest stays zero.
         /// </summary>
         private static Char[] ReadSampleData(ExecutionContext ps, TArray proc, long bytestoread)
         {
@@ -95,6 +95,8 @@ namespace PSN
                     throw new Stop(PostScriptError.rangecheck, "image procedure should put one and only one string on the operand stack");
                 TString rstr = (TString)ps.PeekOp(-1);
                 ps.PopOp(1);
+                if (rstr.Length == 0)
+                    break;
                 for(int i = 0; i < rstr.Length && opsidx < bytestoread; i++)
                     output[opsidx++] = rstr.Get(i);
             }
@@ -137,8 +139,8 @@ namespace PSN
                 if (bitspersample != 1 && bitspersample != 8)
                     throw new Stop(PostScriptError.rangecheck, "image => invalid / unsupported bit depth");
                 Matrix2d imagematrix = OpMatrix.ReadMatrix(ps, -2);
-                // Example: 10 by 3 pixels at 1 bit gives 30/8 = 3.75, rounded up to 4 bytes.
-                double bytecount = Math.Ceiling((double)width * height * bitspersample / 8.0);
+                // Example: 10 by 3 pixels at 1 bit gives 10/8 = 1.25, rounded up to 2 bytes per row, 6 bytes.
+                double bytecount = Math.Ceiling((double)width * bitspersample / 8.0) * height;
                 if (bytecount > int.MaxValue)
                     throw new Stop(PostScriptError.rangecheck, "image => image too large");
                 long bytestoread = (long)bytecount;
@@ -160,6 +162,11 @@ namespace PSN
                     {
                         int s = ExtractSample(bitspersample, data, ref bytepos, ref bitpos);
                         pixeldata[x + (y * stride)] = (uint)(0xFF000000 | (s << 16) | (s << 8) | s);
+                    }
+                    if (bitpos != 0)
+                    {
+                        bitpos = 0;
+                        bytepos = bytepos + 1;
                     }
                 }
                 bmp.UnlockBits(bmpdata);
@@ -190,7 +197,7 @@ namespace PSN
                 if (width <= 0 || height <= 0)
                     throw new Stop(PostScriptError.rangecheck, "imagemask => invalid image dimensions");
                 Matrix2d imagematrix = OpMatrix.ReadMatrix(ps, -2);
-                double bytecount = Math.Ceiling((double)width * height / 8.0);
+                double bytecount = Math.Ceiling((double)width / 8.0) * height;
                 if (bytecount > int.MaxValue)
                     throw new Stop(PostScriptError.rangecheck, "imagemask => image too large");
                 long bytestoread = (long)bytecount;
@@ -228,6 +235,11 @@ namespace PSN
                         else
                             pixel = normal;
                         pixeldata[x + (y * stride)] = pixel;
+                    }
+                    if (bitpos != 0)
+                    {
+                        bitpos = 0;
+                        bytepos = bytepos + 1;
                     }
                 }
                 bmp.UnlockBits(bmpdata);

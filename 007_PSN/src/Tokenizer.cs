@@ -113,7 +113,11 @@ namespace PSN
                         if (p > (char) 32 && p < 127)
                             buffer.Add((char)src.ReadChar());
                         else
+                        {
+                            if (buffer.Count == 0)
+                                src.ReadChar();
                             done = true;
+                        }
                         break;
                 }
             }

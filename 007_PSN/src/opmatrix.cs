@@ -242,19 +242,17 @@ namespace PSN
 		// set defaultmatrix
 		public static void defaultmatrix(ExecutionContext ps)
 		{
-			// This always writes the identity and ignores the device's DefaultMatrix, which
-			// initmatrix uses.
+			// This writes the device's DefaultMatrix, the same matrix that initmatrix uses.
 			TArray ma = TArray.Cast(ps.PeekOp(-1));
 			if(ma.Length < 6)
 			{
 				throw new Stop(PostScriptError.rangecheck, "defaultmatrix => array is to short for matrix");
 			}
-			ma.Put(0, one);
-			ma.Put(1, zero);
-			ma.Put(2, zero);
-			ma.Put(3, one);
-			ma.Put(4, zero);
-			ma.Put(5, zero);
+			Matrix2d dm = new Matrix2d(ps.GraphicState.device.DefaultMatrix);
+			for(int i=0 ; i<6 ; i++)
+			{
+				ma.Put(i, new TReal(dm[i]));
+			}
 		}
 
 		static public void TransformPoint(ref double x, ref double y, Matrix m, bool deltatransform)

@@ -27,6 +27,10 @@ namespace ILISP.Tests
             Assert.Equal("(1 2 3)", Show(L.DoString("(setq a 1 b 2 c 3) (list a b c)")));
             Assert.Equal("(4 5 6)", Show(L.DoString("(set 'a 4 'b 5 'c 6) (list a b c)")));
             Assert.Equal("Too few arguments", Assert.Throws<Exception>(() => L.DoString("(setq a 1 b)")).Message);
+            // nil is the empty list; a dotted tail ends a list; `, is a literal comma in a pattern
+            Assert.Null(L.DoString("(reverse nil)"));
+            Assert.Equal(1, L.DoString("(last (cons 1 2))"));
+            Assert.Equal("T", Show(L.DoString("(wcmatch \"a,b\" \"a`,b\")")));
         }
 
         [Fact]
@@ -36,6 +40,9 @@ namespace ILISP.Tests
             L.DoString("(setq y 99)");
             Assert.Equal(25, L.DoString("(defun sq (x / y) (setq y (* x x)) y) (sq 5)"));
             // the local y is restored after the call
+            Assert.Equal(99, L["Y"]);
+            // an error in the body restores the locals too
+            Assert.Throws<Exception>(() => L.DoString("(defun bad (x / y) (setq y 1) (/ x 0)) (bad 2)"));
             Assert.Equal(99, L["Y"]);
             Assert.Equal(7, L.DoString("((lambda (a b) (+ a b)) 3 4)"));
             Assert.Equal(6, L.DoString("(defun fact (n) (if (<= n 1) 1 (* n (fact (- n 1))))) (fact 3)"));
@@ -110,6 +117,9 @@ namespace ILISP.Tests
             L.DoString("(setq *error* (lambda (msg) (setq seen msg)))");
             Assert.Throws<Exception>(() => L.DoString("(/ 1 0)"));
             Assert.Equal("Division by zero", L["SEEN"]);
+            // an error inside the hook reaches the caller instead of calling the hook again
+            L.DoString("(setq *error* (lambda (msg) (car 1)))");
+            Assert.StartsWith("Bad argument type", Assert.Throws<Exception>(() => L.DoString("(/ 1 0)")).Message);
         }
     }
 }

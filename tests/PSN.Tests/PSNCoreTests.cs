@@ -120,9 +120,10 @@ namespace PSN.Tests
         {
             RecordingDevice dev = new RecordingDevice();
             dev.Default = Matrix2d.CreateScaling(0.5, 0.5);
-            Run(dev, "2 3 scale 10 20 translate 90 rotate 0 0 moveto 1 0 lineto " +
-                "initmatrix 4 4 lineto stroke");
+            ExecutionContext ctx = Run(dev, "2 3 scale 10 20 translate 90 rotate 0 0 moveto 1 0 lineto " +
+                "initmatrix 4 4 lineto stroke 6 array defaultmatrix 0 get");
             Assert.Equal(new double[] { 10, 30, 10, 31.5, 2, 2 }, Xy(dev.Painted.Single().SubPaths.Single()));
+            Assert.Equal(0.5, Num(ctx, -1));
         }
 
         [Fact]
@@ -175,13 +176,16 @@ namespace PSN.Tests
                 "3 setlinewidth 0 0 1 setrgbcolor " +
                 "gsave 7 setlinewidth 0 1 1 sethsbcolor 0 0 moveto 1 1 lineto stroke grestore " +
                 "0 0 moveto 1 1 lineto stroke " +
-                "0 1 0 setrgbcolor currenthsbcolor currentgray");
+                "0 1 0 setrgbcolor currenthsbcolor currentgray " +
+                "[3] 0 setdash copypage currentlinewidth initgraphics currentdash pop length");
             Assert.Equal(7.0, dev.Painted[0].LineWidth);
             Assert.Equal(Color.FromArgb(255, 0, 0).ToArgb(), dev.Painted[0].Color.ToArgb());
             Assert.Equal(3.0, dev.Painted[1].LineWidth);
             Assert.Equal(Color.FromArgb(0, 0, 255).ToArgb(), dev.Painted[1].Color.ToArgb());
             // green is hue 1/3, full saturation and brightness; its gray is 0.59
-            Assert.Equal(new double[] { 0.3333, 1, 1, 0.59 }, Enumerable.Range(0, 4).Select(i => Math.Round(Num(ctx, i - 4), 4)));
+            Assert.Equal(new double[] { 0.3333, 1, 1, 0.59 }, Enumerable.Range(0, 4).Select(i => Math.Round(Num(ctx, i - 6), 4)));
+            // copypage keeps the graphics state; initgraphics makes lines solid again
+            Assert.Equal(new double[] { 3, 0 }, new[] { Num(ctx, -2), Num(ctx, -1) });
         }
 
         [Fact]
@@ -189,7 +193,9 @@ namespace PSN.Tests
         {
             RecordingDevice dev = new RecordingDevice();
             ExecutionContext ctx = Run(dev,
-                "/Helvetica findfont 20 scalefont setfont 10 10 moveto (I) show currentpoint");
+                "currentfont /FontType get /Helvetica findfont 20 scalefont setfont 10 10 moveto (I) show currentpoint");
+            // before any setfont, currentfont gives the default system font
+            Assert.Equal(99, Num(ctx, -3));
             Painted glyph = dev.Painted.Single();
             Assert.True(glyph.Fill);
             Assert.NotEmpty(glyph.SubPaths);

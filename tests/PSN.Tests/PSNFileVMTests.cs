@@ -158,6 +158,10 @@ namespace PSN.Tests
             Point2d[] corners = Assert.Single(dev.Images);
             Assert.Equal(new double[] { 10, 20, 60, 20, 10, 70 }, corners.SelectMany(p => new[] { p.x, p.y }));
             Assert.Equal(new[] { 0, 255, 128, 64 }, dev.ImagePixels.Select(c => (int)c.R));
+            // each row of a 1-bit image starts on a new byte
+            dev.ImagePixels.Clear();
+            Run("3 2 1 [3 0 0 2 0 0] {<a040>} image", dev);
+            Assert.Equal(new[] { 255, 0, 255, 0, 255, 0 }, dev.ImagePixels.Select(c => (int)c.R));
         }
 
         [Fact]

@@ -569,6 +569,10 @@ namespace Telnora.Tests
             // the in-circle of the 3-4-5 triangle has radius 1 at (1, 1)
             var tan3 = Apollonius2d.ComputeTanTanTan(new Line2d(0, 0, 4, 0), new Line2d(0, 0, 0, 3), new Line2d(4, 0, 0, 3));
             Assert.Contains(tan3, c => Math.Abs(c.Radius - 1) < 1e-9 && c.Center.Distance(new Point2d(1, 1)) < 1e-9);
+            // between the parallel lines y = 1 and y = -1, through (0, 0): two circles of radius 1
+            var llp = Apollonius2d.ComputeTanTanTan(new Line2d(-5, 1, 5, 1), new Line2d(-5, -1, 5, -1), new Point2d(0, 0));
+            Assert.Equal(2, llp.Count);
+            Assert.All(llp, c => Assert.Equal(1.0, c.Radius, 9));
         }
     }
 

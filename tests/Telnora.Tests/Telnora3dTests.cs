@@ -99,6 +99,9 @@ namespace Telnora.Tests
             Tuple<Point3d, Point3d> pair = ClosestPair3d.SegmentSegment(seg, other);
             Near(3, 0, 0, pair.Item1);
             Near(3, 0, 2, pair.Item2);
+            // Collinear segments apart: the facing ends are the closest pair.
+            pair = ClosestPair3d.SegmentSegment(new Line3d(new Point3d(0, 0, 0), new Point3d(1, 0, 0)), new Line3d(new Point3d(3, 0, 0), new Point3d(4, 0, 0)));
+            Near(2, pair.Item1.Distance(pair.Item2));
 
             // A segment through the triangle has distance 0; one beside it reaches the nearest edge.
             Triangle3d tri = new Triangle3d(new Point3d(0, 0, 0), new Point3d(4, 0, 0), new Point3d(0, 4, 0));

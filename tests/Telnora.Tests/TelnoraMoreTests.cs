@@ -64,6 +64,21 @@ namespace Telnora.Tests
             Assert.Equal(6.0, best.Right, 9);
             Assert.Equal(1.0, best.Bottom, 9);
             Assert.Equal(4.0, best.Top, 9);
+            // Only row 1 of 6 x 3 cells is free: the best is that single row.
+            grid = new BinGrid(6, 3, 0, 0, 1.0);
+            for (int x = 0; x < 6; x++) { grid.Set(x, 0); grid.Set(x, 2); }
+            best = grid.LargestRectangle();
+            Assert.Equal(new double[] { 0, 6, 1, 2 }, new[] { best.Left, best.Right, best.Bottom, best.Top });
+        }
+
+        [Fact]
+        public void LUTGridFindsAVerticalLineInItsCell()
+        {
+            LUTGrid<int> grid = new LUTGrid<int>(0, 0, 10, 10, 10, 10);
+            grid.InsertLine(2.5, 1.5, 2.5, 5.5, 7);
+            Set<int> found = new Set<int>();
+            grid.GetLine(2.2, 3.2, 2.8, 3.8, found);
+            Assert.True(found.Contains(7));
         }
 
         [Fact]
@@ -160,6 +175,16 @@ namespace Telnora.Tests
             bi["two"] = 2;
             Assert.Equal("two", bi.FindKey(2));
             Assert.Throws<Exception>(() => bi["three"] = 1);
+
+            // SkipList finds every value it holds, whatever heights its nodes drew.
+            for (int k = 0; k < 50; k++)
+            {
+                SkipList<int> skip = new SkipList<int>();
+                for (int i = 0; i < 20; i++) skip.Add(i);
+                for (int i = 0; i < 20; i++) Assert.Equal(i, skip.Find(i).Data);
+                Assert.NotNull(skip.Erase(19));
+                Assert.Equal(19, skip.Count);
+            }
         }
 
         [Fact]

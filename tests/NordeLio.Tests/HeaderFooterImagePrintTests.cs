@@ -94,6 +94,19 @@ namespace NordeLio.Tests
 				}, () => d.Menu("headerFooterToolStripMenuItem_Click"));
 				Assert.Equal(HeaderFooterType.Header, parts.GetItem(HeaderFooterType.AllPages).Type);
 				Assert.Equal(1, parts.Count);
+
+				// A footer on right pages, then on all pages: the odd-page footer gives way, the header stays.
+				foreach (string pages in new[] { "Right Pages", "All Pages" })
+					d.WithDialog("frmHeaderSettings", f =>
+					{
+						RadioButton[] radios = f.Controls.OfType<GroupBox>().SelectMany(g => g.Controls.OfType<RadioButton>()).ToArray();
+						radios.First(r => r.Text == pages).Checked = true;
+						radios.First(r => r.Text == "Footer").Checked = true;
+						Button(f, "OK").PerformClick();
+					}, () => d.Menu("headerFooterToolStripMenuItem_Click"));
+				Assert.NotNull(parts.GetItem(HeaderFooterType.AllPages | HeaderFooterType.Header));
+				Assert.NotNull(parts.GetItem(HeaderFooterType.AllPages | HeaderFooterType.Footer));
+				Assert.Null(parts.GetItem(HeaderFooterType.OddPage | HeaderFooterType.Footer));
 			}
 		}
 

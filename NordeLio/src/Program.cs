@@ -11,6 +11,7 @@ namespace NordeLio
         [STAThread]
         static void Main()
         {
+            // Both calls must come before the first form is created.
             Application.EnableVisualStyles();
             // This must run before the first window is created, otherwise it throws.
             Application.SetCompatibleTextRenderingDefault(false);

@@ -1,27 +1,27 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// Keys are stored upper-cased. Each key maps to a list of row values, and d holds at most one
-/// format attribute per key.
+/// Keys are stored upper-cased. Each key maps to a list of row values in tagdata, and attributes
+/// holds at most one format attribute per key.
 /// </summary>
 public class cdata
 {
-    Dictionary<string, List<string>> c;
-    Dictionary<string, string> d;
+    Dictionary<string, List<string>> tagdata;
+    Dictionary<string, string> attributes;
     public cdata()
     {
-        c = new Dictionary<string, List<string>>();
-        d = new Dictionary<string, string>();
+        tagdata = new Dictionary<string, List<string>>();
+        attributes = new Dictionary<string, string>();
     }
     public bool TagExists(string tag)
     {
-        return c.ContainsKey(tag.ToUpper());
+        return tagdata.ContainsKey(tag.ToUpper());
     }
 	
 	List<string> GetContainsKeys(string key)
 	{
 		List<string> foundKeys = new List<string>();
-		foreach (string k in c.Keys)
+		foreach (string k in tagdata.Keys)
 		{
 			if(k.Contains(key))
 			{
@@ -33,7 +33,7 @@ public class cdata
     public List<string> Get(string k)
     {
         string index = k.ToUpper();
-        return c[index];
+        return tagdata[index];
     }
     /// <summary>
     /// Angle brackets are stripped. If no exact key exists, the first key containing the name is
@@ -47,23 +47,23 @@ public class cdata
             k = k.Replace(">", "");
         }
         string index = k.ToUpper();
-		if(c.ContainsKey(index))
+		if(tagdata.ContainsKey(index))
 		{
-        	if (c[index].Count <=row) return "";
-        	return c[index][row];
+        	if (tagdata[index].Count <=row) return "";
+        	return tagdata[index][row];
 		}
 		else
 		{
 			List<string> keys = GetContainsKeys(index);
 			if(keys.Count == 0) return "";
-        	if (c[keys[0]].Count <=row) return "";
-			return c[keys[0]][row];
+        	if (tagdata[keys[0]].Count <=row) return "";
+			return tagdata[keys[0]][row];
 		}
     }
     public List<string> Keys()
     {
         List<string> key = new List<string>();
-        foreach (string k in c.Keys)
+        foreach (string k in tagdata.Keys)
         {
             key.Add(k);
         }
@@ -76,9 +76,9 @@ public class cdata
     public void Add(string tag, string valu)
     {
         string index = tag.ToUpper();
-        if (!c.ContainsKey(index))
+        if (!tagdata.ContainsKey(index))
         {
-            c.Add(index, new List<string>());
+            tagdata.Add(index, new List<string>());
         }
 
         if (valu != null && valu != "")
@@ -86,30 +86,30 @@ public class cdata
             string[] st = valu.Split(new char[] { ';' });
             if (st.Length <= 1)
             {
-                c[index].Add(valu);
+                tagdata[index].Add(valu);
             }
             else
             {
                 foreach (string s in st)
                 {
                     if (s.Trim() == "") continue;
-                    c[index].Add(s);
+                    tagdata[index].Add(s);
                 }
             }
         }
     }
     public void Clear()
     {
-        c.Clear();
-        d.Clear();
+        tagdata.Clear();
+        attributes.Clear();
     }
 
     public int RowCount(string tag)
     {
         string index = tag.ToUpper();
-		if(c.ContainsKey(index))
+		if(tagdata.ContainsKey(index))
 		{
-			return c[index].Count;
+			return tagdata[index].Count;
 		}
         // Unknown tags count as one row.
         return 1;
@@ -118,16 +118,16 @@ public class cdata
     public string Attribute(string tag)
     {
         string index = tag.ToUpper();
-        if (!d.ContainsKey(index))
+        if (!attributes.ContainsKey(index))
         {
             return "";
         }
-        return d[index];
+        return attributes[index];
     }
     public void AddAttribute(string tag, string Attribute)
     {
         if (Attribute == null || Attribute.Trim()=="") return;
         // Dictionary.Add throws if the tag already has an attribute.
-        d.Add(tag.ToUpper(), Attribute);
+        attributes.Add(tag.ToUpper(), Attribute);
     }
 }

@@ -65,8 +65,7 @@ public class FlameCluster {
 		// Outlier threshold is the mean density plus 0.2 standard deviations.
 		thd = dmean + thd * Math.Sqrt(dsqMean - dmean * dmean);
 
-		foreach (FlamePoint flpp in Points) {
-			FlamePoint fpt = flpp;
+		foreach (FlamePoint fpt in Points) {
 			int kk = fpt.knn.Count;
 			double maxfi = 0;
 			// Ratios above 1 mean this point is denser than that neighbour. A support point is at

@@ -248,7 +248,7 @@ namespace PSN
 			{
 				throw new Stop(PostScriptError.rangecheck, "defaultmatrix => array is to short for matrix");
 			}
-			Matrix2d dm = new Matrix2d(ps.GraphicState.device.DefaultMatrix);
+			Matrix2d dm = ps.GraphicState.device.DefaultMatrix;
 			for(int i=0 ; i<6 ; i++)
 			{
 				ma.Put(i, new TReal(dm[i]));

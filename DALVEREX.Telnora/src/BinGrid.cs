@@ -460,7 +460,7 @@ namespace DALVEREX.Telnora
 			apolys[0] = rect.ToPoly();
 
 			// Test top
-			dist = BumpDistance.Distance(apolys, bumppolys, 1.5707963267948966, jumprad, null);
+			dist = BumpDistance.Distance(apolys, bumppolys, Calc.HalfPI, jumprad, null);
 			rect.Top = rect.Top + dist;
 
 			apolys[0] = rect.ToPoly();
@@ -472,7 +472,7 @@ namespace DALVEREX.Telnora
 			apolys[0] = rect.ToPoly();
 
 			// Test left
-			dist = BumpDistance.Distance(apolys, bumppolys, 3.141592653589793, jumprad, null);
+			dist = BumpDistance.Distance(apolys, bumppolys, Calc.PI, jumprad, null);
 			rect.Left = rect.Left - dist;
 
 			return new Extents2d(rect);

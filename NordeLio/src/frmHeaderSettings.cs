@@ -367,23 +367,12 @@ namespace NordeLio
                 return CheckState.Indeterminate;
             }
         }
-        private void findHeaderFooter(HeaderFooter h, HeaderFooterType t)
+        /// <summary>
+        /// Sets h to the first header or footer of page kind t, or to null when there is none.
+        /// </summary>
+        private void findHeaderFooter(out HeaderFooter h, HeaderFooterType t)
         {
-            if (headerFooterType.ToString().Contains("Header"))
-            {
-                if (t.ToString().Contains("Header"))
-                {
-                    h=null;
-                }
-            }
-            else
-            {
-                if (t.ToString().Contains("Footer"))
-                {
-                    h=null;
-                }
-            }
-
+            h = tx.HeadersAndFooters.GetItem(t);
         }
 
         private void okButton_Click(object sender, System.EventArgs e)
@@ -500,23 +489,23 @@ namespace NordeLio
             radioButtonHeader.Checked = false;
             radioButtonFooter.Checked = false;
             HeaderFooter h = null;
-            findHeaderFooter(h, HeaderFooterType.OddPage);
+            findHeaderFooter(out h, HeaderFooterType.OddPage);
             if (h != null)
             {
-                rbLeftPages.Checked=true;
+                rbRightPages.Checked=true;
                 if (h.Type.ToString().Contains("Header")) radioButtonHeader.Checked = true;
                 if (h.Type.ToString().Contains("Footer")) radioButtonFooter.Checked = true;
                 return;
             }
-            findHeaderFooter(h, HeaderFooterType.EvenPage);
+            findHeaderFooter(out h, HeaderFooterType.EvenPage);
             if (h != null)
             {
-                rbRightPages.Checked = true;
+                rbLeftPages.Checked = true;
                 if (h.Type.ToString().Contains("Header")) radioButtonHeader.Checked = true;
                 if (h.Type.ToString().Contains("Footer")) radioButtonFooter.Checked = true;
                 return;
             }
-            findHeaderFooter(h, HeaderFooterType.FirstPage);
+            findHeaderFooter(out h, HeaderFooterType.FirstPage);
             if (h != null)
             {
                 rbAllPages.Checked = true;
@@ -524,7 +513,7 @@ namespace NordeLio
                 if (h.Type.ToString().Contains("Footer")) radioButtonFooter.Checked = true;
                 return;
             }
-            findHeaderFooter(h, HeaderFooterType.AllPages);
+            findHeaderFooter(out h, HeaderFooterType.AllPages);
             if (h != null)
             {
                 rbAllPages.Checked = true;

@@ -95,11 +95,13 @@ namespace NordeLio.Tests
 				Assert.Equal(HeaderFooterType.Header, parts.GetItem(HeaderFooterType.AllPages).Type);
 				Assert.Equal(1, parts.Count);
 
-				// A footer on right pages, then on all pages: the odd-page footer gives way, the header stays.
+				// A footer on right pages, then on all pages: the odd-page footer gives way, the header stays. The dialog
+				// opens on the right-page footer that is there.
 				foreach (string pages in new[] { "Right Pages", "All Pages" })
 					d.WithDialog("frmHeaderSettings", f =>
 					{
 						RadioButton[] radios = f.Controls.OfType<GroupBox>().SelectMany(g => g.Controls.OfType<RadioButton>()).ToArray();
+						if (pages == "All Pages") Assert.True(radios.First(r => r.Text == "Right Pages").Checked && radios.First(r => r.Text == "Footer").Checked);
 						radios.First(r => r.Text == pages).Checked = true;
 						radios.First(r => r.Text == "Footer").Checked = true;
 						Button(f, "OK").PerformClick();

@@ -229,10 +229,13 @@ namespace PSN
 			else
 			{
 				// Collinear points cannot hold a tangent arc. A zero-radius arc at (x1,y1) adds
-				// only a line to that corner, and the operands are popped without pushing any
-				// tangent points.
+				// only a line to that corner, and both tangent points are that corner.
 				InternalArc(ps, x1, y1, 0, 0, 0, true);
 				ps.PopOp(5);
+				ps.PushOp(new TReal(x1));
+				ps.PushOp(new TReal(y1));
+				ps.PushOp(new TReal(x1));
+				ps.PushOp(new TReal(y1));
 				return;
 			}
 
@@ -377,16 +380,21 @@ namespace PSN
 			// Apply the inverse matrix to perform the target conversion into current
 			// user space, which is what will be returned to the calling process.
 			Matrix2d m = ps.GraphicState.ctm.Inverse;
+			// All four corners are mapped, since under a rotation any of them can be outermost.
 			Point2d p1 = ext.BottomLeft;
 			Point2d p2 = ext.TopRight;
+			Point2d p3 = ext.TopLeft;
+			Point2d p4 = ext.BottomRight;
 			((Geometry2d) p1).Transform(m);
 			((Geometry2d) p2).Transform(m);
+			((Geometry2d) p3).Transform(m);
+			((Geometry2d) p4).Transform(m);
 
 			// Push the user-space coordinate points back onto the stack.
-			ps.PushOp(new TReal(System.Math.Min(p1.x, p2.x)));
-			ps.PushOp(new TReal(System.Math.Min(p1.y, p2.y)));
-			ps.PushOp(new TReal(System.Math.Max(p1.x, p2.x)));
-			ps.PushOp(new TReal(System.Math.Max(p1.y, p2.y)));
+			ps.PushOp(new TReal(Calc.Min(p1.x, p2.x, p3.x, p4.x)));
+			ps.PushOp(new TReal(Calc.Min(p1.y, p2.y, p3.y, p4.y)));
+			ps.PushOp(new TReal(Calc.Max(p1.x, p2.x, p3.x, p4.x)));
+			ps.PushOp(new TReal(Calc.Max(p1.y, p2.y, p3.y, p4.y)));
 		}
 		
 		// initclip	-

@@ -143,6 +143,11 @@ namespace PSN.Tests
             // currentpoint after the quarter arc, then the arc's box (control points included)
             Assert.Equal(new double[] { 50, 60, 50, 50, 60, 60 }, Enumerable.Range(0, 6).Select(i => Math.Round(Num(ctx, i - 6), 4)));
 
+            // arcto on a straight line gives the corner as both tangent points; the box of a turned
+            // square holds all four of its corners
+            ctx = Run(new RecordingDevice(), "0 0 moveto 50 0 100 0 5 arcto newpath 45 rotate 0 0 moveto 100 0 lineto 100 100 lineto 0 100 lineto pathbbox");
+            Assert.Equal(new double[] { 50, 0, 50, 0, -50, -50, 150, 150 }, Enumerable.Range(0, 8).Select(i => Math.Round(Num(ctx, i - 8), 4)));
+
             Stop err = Assert.Throws<Stop>(() => Run(new RecordingDevice(), "newpath 1 1 lineto"));
             Assert.StartsWith("nocurrentpoint", err.Message);
         }

@@ -93,7 +93,8 @@ namespace PSN
 
         /// <summary>
         /// Produces PostScript source syntax. Printable characters are kept, and everything else is
-        /// escaped. Codes with no named escape become three-digit octal, so 1 becomes "\001".
+        /// escaped, as are the backslash and parentheses. Codes with no named escape become
+        /// three-digit octal, so 1 becomes "\001".
         /// </summary>
         public override string ToString()
         {
@@ -106,8 +107,7 @@ namespace PSN
             for (int i = 0; i < length; i++)
             {
                 char c = (char)ch[ridx++];
-                // Backslash falls within 32..126 and is emitted as it is, without an escape.
-                if (c >= 32 && c <= 126 && c != '(' && c != ')')
+                if (c >= 32 && c <= 126 && c != '(' && c != ')' && c != '\\')
                 {
                     r.Add(c);
                 }

@@ -140,6 +140,7 @@ namespace PSN.Tests
             TextDevice dev = new TextDevice();
             Assert.Equal("1 (x)", Stack("(hi) print 1.5 = (s) = (s) == /n == [1 (a) {b}] == 1 (x) stack pstack", dev));
             Assert.Equal(new[] { "hi", "1.5", "s", "(s)", "/n", "[1 (a) {b}]", "x", "1", "(x)", "1" }, dev.Messages);
+            Assert.Equal(@"(a\\b)", Stack(@"(a\\b)"));
             AssertError("typecheck", "1 print");
         }
 

@@ -136,7 +136,7 @@ namespace PSN
             // Glyph coordinates are in character space, so FontMatrix is applied ahead of the
             // current ctm. The old ctm is restored before EndGlyph.
             ps.GraphicState.ctm = FontMatrixMatrix * ps.GraphicState.ctm;
-            p = ps.GraphicState.CurrentPoint;   // the start point in character space, as the width is
+            p = glyphorigin = ps.GraphicState.CurrentPoint;   // the start point in character space, as the width is
             ExecuteEncryptedCharString(ps, charstr);
             // If the charstring has no hsbw, charwidthx stays at int.MinValue and this offset
             // becomes huge.
@@ -246,6 +246,7 @@ namespace PSN
         private int charwidthy;
         private int recursiondepth;
         private bool charwidthmode;
+        private Point2d glyphorigin;
         /// <summary>
         /// Limits subroutine recursion so that a self-calling Subrs entry cannot exhaust the C#
         /// call stack.
@@ -515,11 +516,11 @@ namespace PSN
 
         private void ExecuteSetCurrentPoint(ExecutionContext ps)
         {
-            // setcurrentpoint takes x y, so y is on top.
+            // setcurrentpoint takes x y, so y is on top. The point is relative to the glyph's start.
             int y = Pop();
             int x = Pop();
-            ps.PushOp(new TInt(x));
-            ps.PushOp(new TInt(y));
+            ps.PushOp(new TReal(glyphorigin.x + x));
+            ps.PushOp(new TReal(glyphorigin.y + y));
             OpPath.moveto(ps);
         }
 
@@ -554,8 +555,8 @@ namespace PSN
                 {
                     // Flex (othersubr 0) receives flex height, x and y. Only the end point is
                     // returned, and it is pushed so that two pops yield x then y.
-                    int x = Pop();
                     int y = Pop();
+                    int x = Pop();
                     Pop();  // vector
                     ps.PushOp(new TInt(y));
                     ps.PushOp(new TInt(x));

@@ -70,12 +70,14 @@ namespace PSN.Tests
         {
             Dictionary<string, byte> cmd = new Dictionary<string, byte> {
                 { "hsbw", 13 }, { "rmoveto", 21 }, { "rlineto", 5 }, { "rrcurveto", 8 }, { "closepath", 9 }, { "endchar", 14 } };
+            Dictionary<string, byte> escape = new Dictionary<string, byte> { { "callothersubr", 16 }, { "pop", 17 }, { "setcurrentpoint", 33 } };
             List<byte> res = new List<byte>();
             foreach (object o in items)
             {
                 if (o is string)
                 {
-                    res.Add(cmd[(string)o]);
+                    if (escape.ContainsKey((string)o)) res.AddRange(new byte[] { 12, escape[(string)o] });
+                    else res.Add(cmd[(string)o]);
                     continue;
                 }
                 int v = (int)o;
@@ -172,9 +174,13 @@ namespace PSN.Tests
                 -400, 0, "rlineto", "closepath", "endchar"), 4330);
             string b = Encrypt(Charstring(0, 600, "hsbw", 300, 0, "rmoveto", 100, 0, 100, 100, 0, 100, "rrcurveto",
                 "closepath", "endchar"), 4330);
+            // C: a flex that ends at 300 200 from the glyph start, then a line up from there
+            string c = Encrypt(Charstring(0, 600, "hsbw", 100, 0, "rmoveto", 50, 300, 200, 3, 0, "callothersubr", "pop", "pop",
+                "setcurrentpoint", 0, 100, "rlineto", "closepath", "endchar"), 4330);
             string priv = "dup /Private 8 dict dup begin\n/RD {string currentfile exch readstring pop} executeonly def\n" +
                 "/ND {noaccess def} executeonly def\n/Subrs 0 array ND\n" +
-                "2 index /CharStrings 2 dict dup begin\n/A " + a.Length + " RD " + a + " ND\n/B " + b.Length + " RD " + b + " ND\n" +
+                "2 index /CharStrings 3 dict dup begin\n/A " + a.Length + " RD " + a + " ND\n/B " + b.Length + " RD " + b + " ND\n" +
+                "/C " + c.Length + " RD " + c + " ND\n" +
                 "end\nend\nreadonly put\nnoaccess put\ndup /FontName get exch definefont pop\nmark currentfile closefile\n";
             string font = "%!PS-AdobeFont-1.0: Test\n10 dict begin\n/FontName /Test def\n/FontType 1 def\n" +
                 "/FontMatrix [0.001 0 0 0.001 0 0] readonly def\n/Encoding StandardEncoding def\n" +
@@ -192,6 +198,9 @@ namespace PSN.Tests
             SubPath curve = dev.Fills[1].SubPaths[0];
             Assert.Equal(PathPointType.CurveTo, curve.Points[0].Type);
             Assert.Equal(new double[] { 100, 10, 110, 10, 120, 20, 120, 30 }, curve.Points.SelectMany(p => new[] { Math.Round(p.x, 3), Math.Round(p.y, 3) }));
+            dev.Fills.Clear();
+            Run(font + "/Test findfont 100 scalefont setfont 10 10 moveto (C) show", dev);
+            Assert.Equal(new double[] { 40, 30, 40, 40, 70, 10 }, dev.Fills[0].SubPaths.SelectMany(s => s.Points).SelectMany(p => new[] { Math.Round(p.x, 3), Math.Round(p.y, 3) }));
 
             // the cipher text may also be hexadecimal
             string hex = string.Concat(Latin1("(hex form) mark currentfile closefile\n").Select(c => ((int)c).ToString("x2")));

@@ -407,9 +407,9 @@ namespace DORROTRA.ILISP
 
 		/// <summary>
 		/// Reference-equal objects are equal, which covers the same cons, stream or function.
-		/// Numbers compare by value across int and double within tol, strings by content and
-		/// symbols by name. Any other pair of distinct objects, including two separately built
-		/// lists with equal contents, is unequal.
+		/// Numbers compare by value across int and double within tol, strings by content,
+		/// symbols by name and lists element by element. Any other pair of distinct objects is
+		/// unequal.
 		/// </summary>
 		private static bool EqualityHelper(LispEngine L, object a, object b, double tol)
 		{
@@ -453,6 +453,10 @@ namespace DORROTRA.ILISP
 			else if (a is Symbol && b is Symbol)
 			{
 				return ((Symbol)a).Name.Equals(((Symbol)b).Name);
+			}
+			else if (a is Cons && b is Cons)
+			{
+				return EqualityHelper(L, ((Cons)a).Car, ((Cons)b).Car, tol) && EqualityHelper(L, ((Cons)a).Cdr, ((Cons)b).Cdr, tol);
 			}
 			return false;
 		}

@@ -31,6 +31,8 @@ namespace ILISP.Tests
             Assert.Null(L.DoString("(reverse nil)"));
             Assert.Equal(1, L.DoString("(last (cons 1 2))"));
             Assert.Equal("T", Show(L.DoString("(wcmatch \"a,b\" \"a`,b\")")));
+            // lists built apart are equal by their elements
+            Assert.Equal("(T ((B) 2) ((1 2) 3) (A 0 B))", Show(L.DoString("(list (equal (list 1 \"x\") '(1 \"x\")) (assoc (list 'b) '((a 1) ((b) 2))) (member (list 1 2) '(0 (1 2) 3)) (subst 0 (list 1) '(a (1) b)))")));
         }
 
         [Fact]
